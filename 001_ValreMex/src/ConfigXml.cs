@@ -15,6 +15,7 @@ namespace ValreMex
         public static string DB_TYPE = "db_type";
         public static string SECURITY_PATH = "security_log_path";
         public static string SYC_EXE_LOG = "syc_exe_log";
+        public static string RTX_SIGNS = "rtx_signs";
 
 
 

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.ServiceProcess;
 using ValreMex;
 using System.Xml;
+using Config = ValreMex;
 
 namespace StatePercept
 {
@@ -174,7 +175,7 @@ namespace StatePercept
         }
         private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            RTXLog.RTXLogInfo.startLog();
+            LogInfo.startLog();
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.InitialDirectory = Application.StartupPath;
             dialog.Filter = "授权文件|*.lic";
@@ -373,7 +374,7 @@ namespace StatePercept
             }
             catch (System.Exception ex)
             {
-                RTXLog.RTXLogInfo.log("服务尚未安装:" + ex.Message);
+                LogInfo.log("服务尚未安装:" + ex.Message);
             }
         }
     }
