@@ -10,7 +10,6 @@ using System.Collections;
 
 namespace Eltemex.Data
 {
-	public enum SpReturn{Empty,DataTable,DataSet,DataReader,Param};
 
 	public class DbAccess
 	{

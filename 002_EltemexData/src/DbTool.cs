@@ -557,7 +557,7 @@ namespace Eltemex.Data
 			{
 				where+="(SUBSTRING("+fieldName+", "+(i+1)+", 1) >= '"+scope[i,0]+"' AND SUBSTRING("+fieldName+", "+(i+1)+", 1) <= '"+scope[i,1]+"') AND ";
 			}
-			if(where.Substring(where.Length-4,4)=="AND ")
+			if(where.EndsWith("AND "))
 				return where.Substring(0,where.Length-4)+")";
 			return "(1=1)";
 		}

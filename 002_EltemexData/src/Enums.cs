@@ -51,4 +51,22 @@ namespace Eltemex.Data{
 		Updated     = 3,
 	}
 	
+	/// <summary>
+	/// 查询字段的匹配条件
+	/// </summary>
+	public enum MatchType {
+		Equal,
+		Like,
+		Greater,
+		Less,
+	}
+	
+	/// <summary>
+	/// 查询条件之间的逻辑关系
+	/// </summary>
+	public enum LogicType {
+		And,
+		Or,
+	}
+	
 } // End namespace
