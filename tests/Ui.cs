@@ -10,9 +10,9 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// Runs a test body on its own UI thread and answers the modal boxes it opens, as a person
-    /// would: a UI-thread timer records each message box's text and closes it with Answer, and
-    /// opens FileToOpen in a file dialog.
+    /// Runs test bodies on one UI thread and answers the modal boxes they open, as a person
+    /// would: a UI-thread timer records each message box's text and closes it with Answer (OK
+    /// unless the test sets it before Run), and opens FileToOpen in a file dialog.
     /// </summary>
     public static class Ui
     {
@@ -20,29 +20,49 @@ namespace Backend.Tests
         public static DialogResult Answer = DialogResult.OK;
         public static string FileToOpen;
 
+        static Control host;
+
+        /// <summary>
+        /// Runs the body on the one UI thread, as the program runs its windows, and closes the
+        /// windows it left open.
+        /// </summary>
         public static void Run(Action body)
         {
+            if (host == null) StartUiThread();
+            Messages.Clear();
             Exception failure = null;
-            Thread thread = new Thread(() =>
+            host.Invoke((MethodInvoker)(() =>
             {
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-                timer.Tick += (s, e) => AnswerOpenBoxes();
-                timer.Start();
                 try { body(); }
                 catch (Exception ex) { failure = ex; }
                 finally
                 {
-                    timer.Dispose();
                     foreach (Form form in new List<Form>(OpenForms())) form.Dispose();
                 }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            Messages.Clear();
+            }));
             Answer = DialogResult.OK;
             FileToOpen = null;
+            if (failure != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
+        static void StartUiThread()
+        {
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Thread thread = new Thread(() =>
+            {
+                Control control = new Control();
+                control.CreateControl();
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+                timer.Tick += (s, e) => AnswerOpenBoxes();
+                timer.Start();
+                host = control;
+                ready.Set();
+                Application.Run();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            thread.Join();
-            if (failure != null) throw new Exception(failure.Message, failure);
+            ready.WaitOne();
         }
 
         static IEnumerable<Form> OpenForms()
@@ -60,7 +80,10 @@ namespace Backend.Tests
                 if (text != null)
                 {
                     Messages.Add(text);
-                    form.DialogResult = Answer;
+                    // On the box's own thread: a background worker may have opened it.
+                    DialogResult answer = Answer;
+                    // The box's modal loop looks at the answer when its next message comes: send one.
+                    form.BeginInvoke((MethodInvoker)(() => { form.DialogResult = answer; form.BeginInvoke((MethodInvoker)(() => { })); }));
                 }
                 else if (form.GetType().Name == "DialogForm" && form.Visible)
                 {
@@ -81,6 +104,28 @@ namespace Backend.Tests
             return null;
         }
 
+        /// <summary>Lets the UI thread run until the condition holds; fails after 30 s.</summary>
+        public static void WaitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(30);
+            while (!condition())
+            {
+                if (DateTime.Now > end) throw new TimeoutException("the window did not finish");
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>An open window of that type.</summary>
+        public static T Open<T>() where T : Form
+        {
+            foreach (Form form in OpenForms())
+            {
+                if (form is T) return (T)form;
+            }
+            return null;
+        }
+
         /// <summary>The form's control of that name.</summary>
         public static T Get<T>(Form form, string name) where T : Control
         {
@@ -90,8 +135,15 @@ namespace Backend.Tests
         /// <summary>Calls a form's private event handler, as the control that is wired to it does.</summary>
         public static void Call(object target, string handler, EventArgs args = null)
         {
-            target.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(target, new object[] { null, args ?? EventArgs.Empty });
+            try
+            {
+                target.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(target, new object[] { null, args ?? EventArgs.Empty });
+            }
+            catch (TargetInvocationException ex)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+            }
         }
     }
 }

@@ -208,24 +208,24 @@ namespace RTXDataSyncService
 
 
                 XmlNode node23 = xmlDoc.CreateElement(QUERY_DB_COMPANY);
-                // The queries are stored as plain text. Markers such as '@pid' and '@departid'
-                // stay inside the string as written, and whatever runs the query has to fill them
-                // in.
+                // The queries are stored as plain text. Markers such as '@pid', '@subcompanyid1' and
+                // '@departmentid' stay inside the string as written, and whatever runs the query has
+                // to fill them in.
                 node23.InnerText = "select id as id,supsubcomid as pid,subcompanyname as companyname from HrmSubCompany " ;
 
 
                 XmlNode node24 = xmlDoc.CreateElement(QUERY_DB_SUBCOM_INIT);
-                node24.InnerText = "select id as id,supsubcomid as pid,subcompanyname as companyname from HrmSubCompany where id ='@pid'";
+                node24.InnerText = "select id as id,supsubcomid as supsubcomid,subcompanyname as companyname from HrmSubCompany where id ='@pid'";
 
                 XmlNode node25 = xmlDoc.CreateElement(QUERY_DB_USER_INIT);
-                node25.InnerText = " select  a.user_id   as id, a.user_accounts as username, a.password   as password,  a.user_name   as truename, a.sex   as sex,  a.tel_no_dept   as telephone, a.mobil_no as mobile, a.email   as email,  a.fax_no_dept   as fax, a.add_home   as homeaddress, a.post_no_home   as postcode, b.priv_name   as position , c.dept_name  as departname from user a,user_priv b ,department c where (a.user_status ='0'  or a.user_status ='1' or a.user_status ='2' or a.user_status='3') and a.user_priv= b.user_priv  and a.dept_id= c.dept_id and  a.dept_id = '@departid'";
+                node25.InnerText = " select  a.user_id   as id, a.user_accounts as username, a.password   as password,  a.user_name   as truename, a.sex   as sex,  a.tel_no_dept   as telephone, a.mobil_no as mobile, a.email   as email,  a.fax_no_dept   as fax, a.add_home   as homeaddress, a.post_no_home   as postcode, b.priv_name   as position , c.dept_name  as departname, a.user_name as lastname from user a,user_priv b ,department c where (a.user_status ='0'  or a.user_status ='1' or a.user_status ='2' or a.user_status='3') and a.user_priv= b.user_priv  and a.dept_id= c.dept_id and  a.dept_id = '@departmentid'";
 
                 XmlNode node26 = xmlDoc.CreateElement(QUERY_DB_DEPART_INIT);
-                node26.InnerText = "select DEPT_ID as departId, dept_parent as pid,dept_name as departname from department order by pid";
+                node26.InnerText = "select DEPT_ID as departId, dept_parent as supdepid,dept_name as departmentname from department order by supdepid";
 
 
                 XmlNode node27 = xmlDoc.CreateElement(QUERY_DB_PARENTDEPART_INIT);
-                node27.InnerText = "select dept_id as departId,dept_parent as pid, dept_name as departname from department where   DEPT_ID = '@pid'  order by pid";
+                node27.InnerText = "select dept_id as departId,dept_parent as supdepid, dept_name as departmentname from department where   DEPT_ID = '@pid'  order by supdepid";
 
                 // Unlike the other settings, this element carries its values as attributes. Read
                 // it with loadAttr, not loadConfig.

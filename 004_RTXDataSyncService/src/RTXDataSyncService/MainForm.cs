@@ -68,6 +68,16 @@ namespace RTXDataSyncService
             
         }
 
+        private void btnConfig_Click(object sender, EventArgs e)
+        {
+            new ThirdAuth().Show();
+        }
+
+        private void btnSyncForm_Click(object sender, EventArgs e)
+        {
+            new SyncForm().Show();
+        }
+
 
 
 

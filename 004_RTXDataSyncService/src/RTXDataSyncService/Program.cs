@@ -14,6 +14,8 @@ namespace RTXDataSyncService
             // Both calls must run before the first window is created.
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            ConfigXml.initConfig();
+            ForbiddenUserClass.initUserConfig();
             Application.Run(new MainForm());
         }
     }

@@ -304,7 +304,7 @@ namespace RTXDataSyncService{
         backgroundWorker1.ReportProgress(100, msg); //最后加这个是当真正删除时，用户成功写日志
       }
 
-      private void setUserMessageInfo(UserInfo user) {
+      internal void setUserMessageInfo(UserInfo user) {
         String mobilephone = "";
         String phone = "";
         // These locals shadow the flag fields of the same names, so the flags are read through

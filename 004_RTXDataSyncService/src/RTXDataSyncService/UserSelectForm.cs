@@ -139,7 +139,7 @@ namespace RTXDataSyncService
             }
             string path = "";
             // Only the first row of the result is used.
-            dt = dbprovider.QueryDataTable(subCompanysql);
+            dt = dbprovider.QueryDataTable(subCompanysql.Replace("@pid", subid));
             if (dt.Rows.Count > 0)
             {
                 string parentCompanypath = sqlclass.queryParentSubCompany(dt.Rows[0]["supsubcomid"].ToString());
