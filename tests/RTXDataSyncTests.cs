@@ -155,15 +155,20 @@ namespace Backend.Tests
                 Assert.Equal("POST", ConfigXml.loadConfig("HTTPMETHOD"));
                 Assert.Equal("HTTP认证", ConfigXml.loadConfig("AUTH_TYPE"));
 
+                type.SelectedItem = "WEBSERVICE认证";
+                Ui.Get<TextBox>(form, "txtmethod").Text = "Login";
+                Ui.Call(form, "button3_Click");
+                Assert.Equal("Login", ConfigXml.loadConfig("WEBSERVICE_METHOD"));
+
                 type.SelectedItem = "SQL认证";
                 Assert.Equal("select password from user where user_accounts = @username", address.Text);
                 address.Text = "";
                 Ui.Call(form, "button3_Click");
-                Assert.Equal("HTTP认证", ConfigXml.loadConfig("AUTH_TYPE"));
+                Assert.Equal("WEBSERVICE认证", ConfigXml.loadConfig("AUTH_TYPE"));
                 address.Text = "select pwd from users where name = @username";
                 Ui.Call(form, "button2_Click");
                 Assert.Equal("select pwd from users where name = @username", ConfigXml.loadConfig("THIRD_AUTH_SQL"));
-                Assert.Equal(new[] { "保存成功!是否关闭窗口?", "第三方认证地址不能为空！" }, Ui.Messages.ToArray());
+                Assert.Equal(new[] { "保存成功!是否关闭窗口?", "保存成功!是否关闭窗口?", "第三方认证地址不能为空！" }, Ui.Messages.ToArray());
                 Assert.NotNull(Ui.Open<DatabaseConfigForm>());
 
                 ThirdAuth again = new ThirdAuth();

@@ -150,6 +150,15 @@ namespace RTXSAPILib
             return null;
         }
 
+        /// <summary>A new child element of that kind and name.</summary>
+        public static XmlElement Add(XmlElement parent, string kind, string name)
+        {
+            XmlElement child = parent.OwnerDocument.CreateElement(kind);
+            child.SetAttribute("Name", name);
+            parent.AppendChild(child);
+            return child;
+        }
+
         /// <summary>The department at a backslash path; "" is the server itself.</summary>
         public static XmlElement Dept(XmlElement root, string path)
         {
@@ -185,11 +194,7 @@ namespace RTXSAPILib
         {
             XmlElement list = root.OwnerDocument.CreateElement(listName);
             foreach (string name in names)
-            {
-                XmlElement item = root.OwnerDocument.CreateElement(itemName);
-                item.SetAttribute("Name", name);
-                list.AppendChild(item);
-            }
+                Add(list, itemName, name);
             list.IsEmpty = false;
             return list.OuterXml;
         }
@@ -244,9 +249,7 @@ namespace RTXSAPILib
                 XmlElement parent = Server.Dept(root, bstrParentDept);
                 if (Server.Child(parent, "Department", bstrDeptName) != null)
                     throw new ArgumentException("department exists: " + bstrDeptName);
-                XmlElement dept = root.OwnerDocument.CreateElement("Department");
-                dept.SetAttribute("Name", bstrDeptName);
-                parent.AppendChild(dept);
+                Server.Add(parent, "Department", bstrDeptName);
             });
         }
 
@@ -275,11 +278,7 @@ namespace RTXSAPILib
                         src.RemoveChild(old);
                 }
                 if (Server.Child(dest, "User", bstrUserName) == null)
-                {
-                    XmlElement member = root.OwnerDocument.CreateElement("User");
-                    member.SetAttribute("Name", bstrUserName);
-                    dest.AppendChild(member);
-                }
+                    Server.Add(dest, "User", bstrUserName);
             });
         }
 
@@ -317,10 +316,7 @@ namespace RTXSAPILib
             {
                 if (Server.Child(root, "Account", bstrUserName) != null)
                     throw new ArgumentException("user exists: " + bstrUserName);
-                XmlElement account = root.OwnerDocument.CreateElement("Account");
-                account.SetAttribute("Name", bstrUserName);
-                account.SetAttribute("AuthType", lAuthType.ToString());
-                root.AppendChild(account);
+                Server.Add(root, "Account", bstrUserName).SetAttribute("AuthType", lAuthType.ToString());
             });
         }
 
