@@ -182,6 +182,18 @@ namespace RTXSAPILib
             return account;
         }
 
+        /// <summary>The user's membership elements, one in each department it is in.</summary>
+        public static System.Collections.Generic.List<XmlElement> Memberships(XmlElement root, string userName)
+        {
+            System.Collections.Generic.List<XmlElement> members = new System.Collections.Generic.List<XmlElement>();
+            foreach (XmlElement member in root.SelectNodes("//Department/User"))
+            {
+                if (member.GetAttribute("Name") == userName)
+                    members.Add(member);
+            }
+            return members;
+        }
+
         public static string DeptPath(XmlElement dept)
         {
             string path = dept.GetAttribute("Name");
@@ -233,11 +245,8 @@ namespace RTXSAPILib
             {
                 Server.Account(root, bstrUserName);
                 System.Collections.Generic.List<string> paths = new System.Collections.Generic.List<string>();
-                foreach (XmlElement member in root.SelectNodes("//Department/User"))
-                {
-                    if (member.GetAttribute("Name") == bstrUserName)
-                        paths.Add(Server.DeptPath((XmlElement)member.ParentNode));
-                }
+                foreach (XmlElement member in Server.Memberships(root, bstrUserName))
+                    paths.Add(Server.DeptPath((XmlElement)member.ParentNode));
                 return Server.List(root, "Departments", "Department", paths);
             });
         }
@@ -325,11 +334,8 @@ namespace RTXSAPILib
             Server.Use(server, root =>
             {
                 root.RemoveChild(Server.Account(root, bstrUserName));
-                foreach (XmlElement member in root.SelectNodes("//Department/User"))
-                {
-                    if (member.GetAttribute("Name") == bstrUserName)
-                        member.ParentNode.RemoveChild(member);
-                }
+                foreach (XmlElement member in Server.Memberships(root, bstrUserName))
+                    member.ParentNode.RemoveChild(member);
             });
         }
 
