@@ -54,7 +54,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void SyncFormWithoutServerAddressReportsNoServerAndChangesNothing()
+        public void WithoutServerAddressSyncFormMessagesAndDeleteReportNoServerAndChangeNothing()
         {
             EarlierRtx();
             string before = Source.Rtx().OuterXml;
@@ -65,17 +65,23 @@ namespace Backend.Tests
                 Sync(form);
                 Assert.Contains("未安装RTX服务器.", Ui.Get<RichTextBox>(form, "richTextBox1").Text);
                 Assert.Contains("检测到您未启动RTX服务或未安装RTXServerSDK", Ui.Messages);
+
+                MainForm main = new MainForm();
+                main.Show();
+                RunTab(main, 2, "检测到您未启动RTX服务或未安装RTXServerSDK");
+                RunTab(main, 3, "检测到您未启动RTX服务或未安装RTXServerSDK");
             });
             Assert.Equal(before, Source.Rtx().OuterXml);
         }
 
-        static void RunTab(MainForm form, int tab)
+        /// <summary>Runs a tab's job; the boxes it shows are the reports, then "执行完成".</summary>
+        static void RunTab(MainForm form, int tab, params string[] reports)
         {
             Ui.Get<TabControl>(form, "tabControl1").SelectedIndex = tab;
             int seen = Ui.Messages.Count;
             Ui.Call(form, "btnSyncData_Click");
-            Ui.WaitFor(() => Ui.Messages.Count > seen);
-            Assert.Equal("执行完成", Ui.Messages[seen]);
+            Ui.WaitFor(() => Ui.Messages.Count > seen + reports.Length);
+            Assert.Equal(new List<string>(reports) { "执行完成" }, Ui.Messages.GetRange(seen, reports.Length + 1));
             Assert.Equal("完成", Ui.Get<Label>(form, "lblFinish").Text);
         }
 
@@ -92,7 +98,13 @@ namespace Backend.Tests
                 Assert.Equal("总部:u1;总部\\销售:u2,u3;", Source.Organisation());
 
                 Source.Sql("UPDATE user SET email = 'new@a.cn', add_home = '天津' WHERE user_accounts = 'u1'");
+                XmlDocument card = Source.Rtx();
+                ((XmlElement)card.SelectSingleNode("//Account[@Name='u1']")).SetAttribute("QQ", "10001");
+                Source.SaveRtx(card);
                 RunTab(form, 1);
+                Assert.Equal("10001", Source.Account("u1", "QQ"));
+                Assert.Equal("139", Source.Account("u1", "Mobile"));
+                Assert.Equal("经理", Source.Account("u1", "Position"));
                 Assert.Equal("new@a.cn", Source.Account("u1", "EMail"));
                 Assert.Equal("天津", Source.Account("u1", "Address"));
                 Assert.Equal("AQID", Source.Account("u1", "Photo"));
@@ -202,7 +214,9 @@ namespace Backend.Tests
                 Assert.Equal("MySql数据库连接成功！", Ui.Messages[0]);
                 Assert.StartsWith("连接出错；错误信息：", Ui.Messages[1]);
                 Assert.Equal(new[] { "数据库连接不能为空！", "保存成功!是否关闭窗口?" }, Ui.Messages.GetRange(2, 2));
+                conn.Text = Source.Connection.Replace("Password=rtx", "Password=wrong");
                 Ui.Call(form, "btnbutton_Click");
+                Assert.Equal("MySql数据库连接失败！", Ui.Messages[4]);
                 Assert.NotNull(Ui.Open<DataConfigForm>());
             });
         }

@@ -32,6 +32,8 @@ namespace RTXDataSyncService
         private void DataConfigForm_Load(object sender, EventArgs e)
         {
             txtCompany.Text = ConfigXml.loadConfig(ConfigXml.SELECT_COMPANY);
+            // Companies are read through Eltemex's DbAccess, so only SQL Server takes one.
+            txtCompany.Enabled = ConfigXml.loadConfig(ConfigXml.DB_TYPE).Equals("sqlserver");
             txtSubComSql.Text = ConfigXml.loadConfig(ConfigXml.QUERY_DB_SUBCOM_INIT);
             txtDepartSql.Text = ConfigXml.loadConfig(ConfigXml.QUERY_DB_DEPART_INIT);
             txtParentDepartSql.Text = ConfigXml.loadConfig(ConfigXml.QUERY_DB_PARENTDEPART_INIT);
@@ -92,7 +94,7 @@ namespace RTXDataSyncService
             // label1
             // 
             this.label1.Location = new System.Drawing.Point(12, 15);
-            this.label1.Size = new System.Drawing.Size(110, 12);
+            this.label1.AutoSize = true;
             this.label1.Text = "选择公司：";
             // 
             // txtCompany
@@ -104,7 +106,7 @@ namespace RTXDataSyncService
             // label2
             // 
             this.label2.Location = new System.Drawing.Point(12, 45);
-            this.label2.Size = new System.Drawing.Size(110, 12);
+            this.label2.AutoSize = true;
             this.label2.Text = "公司查询：";
             // 
             // txtSubComSql
@@ -117,7 +119,7 @@ namespace RTXDataSyncService
             // label3
             // 
             this.label3.Location = new System.Drawing.Point(12, 105);
-            this.label3.Size = new System.Drawing.Size(110, 12);
+            this.label3.AutoSize = true;
             this.label3.Text = "部门查询：";
             // 
             // txtDepartSql
@@ -130,7 +132,7 @@ namespace RTXDataSyncService
             // label4
             // 
             this.label4.Location = new System.Drawing.Point(12, 165);
-            this.label4.Size = new System.Drawing.Size(110, 12);
+            this.label4.AutoSize = true;
             this.label4.Text = "上级部门查询：";
             // 
             // txtParentDepartSql
@@ -143,7 +145,7 @@ namespace RTXDataSyncService
             // label5
             // 
             this.label5.Location = new System.Drawing.Point(12, 225);
-            this.label5.Size = new System.Drawing.Size(110, 12);
+            this.label5.AutoSize = true;
             this.label5.Text = "用户查询：";
             // 
             // txtUserSql

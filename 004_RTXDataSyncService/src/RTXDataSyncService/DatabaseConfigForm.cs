@@ -67,7 +67,16 @@ namespace RTXDataSyncService
                 {
                     db = new DBMySqlControl();
                 }
-                bool flag = db.checkLink(txtDbconn.Text);
+                // checkLink throws on a failed link; that counts as a failed link here.
+                bool flag;
+                try
+                {
+                    flag = db.checkLink(txtDbconn.Text);
+                }
+                catch (Exception)
+                {
+                    flag = false;
+                }
                 if (!flag)
                 {
                     if (rdoSqlserver.Checked)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Windows.Forms;
 using System.Xml;
 using RTXSAPILib;
 using RTXDataSyncConfig;
@@ -114,6 +115,16 @@ namespace RTXDataSyncService
         /// </summary>
         public static void syncMessage()
         {
+            XmlDocument doc = new XmlDocument();
+            try
+            {
+                doc.LoadXml(RootObj.GetNewMessages());
+            }
+            catch (Exception e)
+            {
+                serverMissing(e);
+                return;
+            }
             DBInterface db;
             if (ConfigXml.loadConfig(ConfigXml.DB_TYPE).Equals("sqlserver"))
             {
@@ -124,8 +135,6 @@ namespace RTXDataSyncService
                 db = new DBMySqlControl();
             }
             db.init();
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(RootObj.GetNewMessages());
             foreach (XmlElement message in doc.DocumentElement.ChildNodes)
             {
                 IMBean bean = new IMBean();
@@ -147,7 +156,15 @@ namespace RTXDataSyncService
         public static void deleteAll()
         {
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(DeptManagerObj.GetChildDepts(""));
+            try
+            {
+                doc.LoadXml(DeptManagerObj.GetChildDepts(""));
+            }
+            catch (Exception e)
+            {
+                serverMissing(e);
+                return;
+            }
             foreach (XmlElement dept in doc.DocumentElement.ChildNodes)
             {
                 string name = dept.GetAttribute("Name");
@@ -155,6 +172,15 @@ namespace RTXDataSyncService
                 DeptManagerObj.DelDept(name, true);
                 RTXLogInfo.log("删除部门：" + name);
             }
+        }
+
+        /// <summary>
+        /// A failed first call to the server is reported as SyncForm reports it.
+        /// </summary>
+        private static void serverMissing(Exception e)
+        {
+            RTXLogInfo.log("未安装RTX服务器：" + e.Message);
+            MessageBox.Show("检测到您未启动RTX服务或未安装RTXServerSDK", "数据同步");
         }
 
         private static void deleteUsers(string deptPath)

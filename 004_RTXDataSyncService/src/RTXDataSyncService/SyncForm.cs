@@ -57,11 +57,11 @@ namespace RTXDataSyncService{
           pwdtype = ConfigXml.loadConfig("PWD_TYPE");
 
           syncAddress = ConfigXml.loadConfig(ConfigXml.SYNC_ADDRESS);
-          position = ConfigXml.loadConfig("POSITION");
+          position = ConfigXml.loadConfig("JOBTITLENAME");
           postcode = ConfigXml.loadConfig("POSTCODE");
           phone = ConfigXml.loadConfig("PHONE");
           email = ConfigXml.loadConfig("EMAIL");
-          mobile = ConfigXml.loadConfig("MOBILE");
+          mobile = ConfigXml.loadConfig("OFFICETEL");
       }
 
       private void button1_Click(object sender, EventArgs e) {

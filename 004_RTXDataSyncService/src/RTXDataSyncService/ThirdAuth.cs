@@ -405,7 +405,7 @@ namespace RTXDataSyncService {
             this.checkBoxPlain.AutoSize = true;
             this.checkBoxPlain.Checked = true;
             this.checkBoxPlain.CheckState = CheckState.Checked;
-            this.checkBoxPlain.Location = new Point(114, 233);
+            this.checkBoxPlain.Location = new Point(186, 233);
             this.checkBoxPlain.Name = "checkBoxPlain";
             this.checkBoxPlain.Size = new Size(72, 16);
             this.checkBoxPlain.TabIndex = 5;

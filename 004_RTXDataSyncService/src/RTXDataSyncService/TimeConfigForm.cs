@@ -71,7 +71,7 @@ namespace RTXDataSyncService
             // label1
             // 
             this.label1.Location = new System.Drawing.Point(12, 15);
-            this.label1.Size = new System.Drawing.Size(120, 12);
+            this.label1.AutoSize = true;
             this.label1.Text = "同步时间（时）：";
             // 
             // txtHour
@@ -83,7 +83,7 @@ namespace RTXDataSyncService
             // label2
             // 
             this.label2.Location = new System.Drawing.Point(12, 45);
-            this.label2.Size = new System.Drawing.Size(120, 12);
+            this.label2.AutoSize = true;
             this.label2.Text = "同步时间（分）：";
             // 
             // txtMinute
@@ -95,7 +95,7 @@ namespace RTXDataSyncService
             // label3
             // 
             this.label3.Location = new System.Drawing.Point(12, 75);
-            this.label3.Size = new System.Drawing.Size(120, 12);
+            this.label3.AutoSize = true;
             this.label3.Text = "同步间隔：";
             // 
             // txtTimeBucket
@@ -107,7 +107,7 @@ namespace RTXDataSyncService
             // label4
             // 
             this.label4.Location = new System.Drawing.Point(12, 105);
-            this.label4.Size = new System.Drawing.Size(120, 12);
+            this.label4.AutoSize = true;
             this.label4.Text = "操作间隔（毫秒）：";
             // 
             // txtInerviewTime
