@@ -46,6 +46,8 @@ namespace Backend.Tests
             Assert.Null(list.GetItem(1).GetAttr("Boss"));
 
             Assert.Equal("<List><Item Name=\"Head\" /><Item Name=\"Sales\" /></List>", DbTool.SubDataList(list, "Name").ToString());
+            Assert.Equal("<List><Item DeptId=\"1\" /></List>", DbTool.SubDataList(new DataList("<List><Item Id=\"2\" DeptId=\"1\" Name=\"a\" /></List>"), "DeptId").ToString());
+            Assert.Equal("<List><Item Name=\"Head\" /><Item Name=\"Sales\" /></List>", DbTool.FilterDataList(list, "Name").ToString());
             Assert.Equal("<List><Item Key=\"1\" Title=\"Head\" /><Item Key=\"2\" Title=\"Sales\" /></List>", DbTool.SubDataList(list, "Id,Name", "Key,Title").ToString());
             Assert.Equal("<Form><Name>Head</Name></Form>", DbTool.FilterDataForm(form, "Name").ToString());
             Assert.Same(form, DbTool.FilterDataForm(form, ""));
@@ -60,6 +62,7 @@ namespace Backend.Tests
             Assert.Equal("SELECT Count(*) FROM Department WHERE Name='a''b' ", DbTool.GetCountSql("Department(Id)", "Name", "a'b"));
             Assert.Equal("WHERE Name='a''b' AND Id='1' ", DbTool.GetWhereString(true, new[] { "Name", "a'b", "Id", "1" }));
             Assert.Equal("", DbTool.GetWhereString(true, null));
+            Assert.Equal("ORDER BY a ASC,b DESC", DbTool.GetOrderByString(new StringParam("a:ASC;b:DESC"), true));
             Assert.Equal("((SUBSTRING(Name, 1, 1) >= '啊' AND SUBSTRING(Name, 1, 1) <= '澳') AND (SUBSTRING(Name, 2, 1) >= '匝' AND SUBSTRING(Name, 2, 1) <= '座') )",
                 DbTool.GetPinyinWhereString("Name", "aZ"));
             Assert.Equal("(1=1)", DbTool.GetPinyinWhereString("Name", ""));

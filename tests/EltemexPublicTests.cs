@@ -16,6 +16,7 @@ namespace Backend.Tests
             exp.AddLogic("Age>{N}", "30");
             exp.AddLogic("Code={N}", "A1");
             exp.AddLogic("Memo={S}", "");
+            exp.AddLogic("Memo={S}", null);
             Expression sub = exp.AddExpression("OR");
             sub.AddLogic("Dept={S}", "a");
             sub.AddLogic("Dept={S}", "b");
@@ -26,6 +27,12 @@ namespace Backend.Tests
             Assert.Equal("Name ASC,Age DESC", exp.OrderByString);
             Assert.Throws<Exception>(() => sub.AddSortLogic("Name", "ASC"));
             Assert.Equal("", new Expression().WhereString);
+        }
+
+        [Fact]
+        public void ConfigFindsConfigureXmlAboveTheProgram()
+        {
+            Assert.Equal("Data Source=127.0.0.1;Initial Catalog=Admin", Config.Get("System", "AdminCntString"));
         }
 
         static PageIndex Pages(string action, int jumpNo, int current)

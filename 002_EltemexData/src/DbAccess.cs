@@ -723,9 +723,9 @@ namespace Eltemex.Data
 
 			SqlCommand cmd = new SqlCommand(spName, cnn);
 			cmd.CommandType = CommandType.StoredProcedure;
-			SqlDataAdapter sqlDa = new SqlDataAdapter(spName, cnn);
-			sqlDa.SelectCommand.CommandType = CommandType.StoredProcedure;
+			SqlDataAdapter sqlDa = new SqlDataAdapter(cmd);
 
+			object returnValue = null;
 			try
 			{
 				if(hasTrans)
@@ -743,7 +743,6 @@ namespace Eltemex.Data
 					}
 				}
 
-				object returnValue = null;
 				switch(srtn)
 				{
 					case SpReturn.Empty:
@@ -751,7 +750,8 @@ namespace Eltemex.Data
 						returnValue = cnt;
 						break;
 					case SpReturn.DataReader:
-						returnValue = cmd.ExecuteReader();
+						//读取器关闭时关闭连接；事务中的连接由事务关闭
+						returnValue = cmd.ExecuteReader(hasTrans && this.hasTrans ? CommandBehavior.Default : CommandBehavior.CloseConnection);
 						break;
 					case SpReturn.DataSet:
 						DataSet ds = new DataSet();
@@ -791,12 +791,16 @@ namespace Eltemex.Data
 			}
 			finally
 			{
-				if(hasTrans)
+				//返回的读取器仍要用它的连接
+				if(srtn!=SpReturn.DataReader || returnValue==null)
 				{
-					CloseTransConn();
+					if(hasTrans)
+					{
+						CloseTransConn();
+					}
+					else
+						sqlConn.Close();
 				}
-				else
-					sqlConn.Close();
 			}
 
 		}

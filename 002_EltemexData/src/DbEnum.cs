@@ -215,7 +215,7 @@ namespace Eltemex.Data
 			string strExp="";
 			for(int i=0;i<xmlNodeList.Count;i++)
 			{
-                strExp = strExp + "EnumKey='" + Quote(((XmlElement)xmlNodeList[i]).GetAttribute("Title")) + "' OR ";
+                strExp = strExp + "EnumKey='" + Quote(((XmlElement)xmlNodeList[i]).GetAttribute("Name")) + "' OR ";
 			}
 			sqlAry[1]="DELETE FROM EnumItem WHERE "+strExp.Substring(0,strExp.Length-4);
 

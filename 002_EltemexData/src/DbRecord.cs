@@ -564,7 +564,7 @@ namespace Eltemex.Data
 				if(!Convert.IsDBNull(dataRow[i]))
 				{
 					strField += dataTable.Columns[i].ColumnName + ",";
-					strValue += "'" + ((string)dataRow[i]).Replace("'", "''") + "',";
+					strValue += "'" + dataRow[i].ToString().Replace("'", "''") + "',";
 				}
 			}
 			strInsert = strInsert + "(" + strField.Substring(0, strField.Length-1) + ")VALUES(" + 
@@ -588,7 +588,7 @@ namespace Eltemex.Data
 				if(Convert.IsDBNull(dataRow[i]))
 					setstr += "NULL,";
 				else
-					setstr += "'" + ((string)dataRow[i]).Replace("'", "''") + "',";
+					setstr += "'" + dataRow[i].ToString().Replace("'", "''") + "',";
 			}
 
 			string wstr = " WHERE ";

@@ -318,6 +318,8 @@ namespace Eltemex.Data
             {
                 string strSql = SqlString;
                 dataTable = dbAccess.QueryDataTable(strSql, out sqlDA);
+                //加入表的主键，GetRow(id)、DeleteRow(id)按主键查找
+                sqlDA.FillSchema(dataTable, SchemaType.Source);
                 //需加此语句，否则会提示UpdateCommand属性未初始化
                 SqlCommandBuilder scb = new SqlCommandBuilder();
                 scb.DataAdapter = new SqlDataAdapter(strSql, dbAccess.TransConn);

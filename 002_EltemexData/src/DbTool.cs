@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml;
 using System.IO;
 using System.Text;
@@ -83,7 +84,7 @@ namespace Eltemex.Data
 		public DataForm SelectForm(string sqlString)
 		{
 			DataTable dataTable=dbAccess.QueryDataTable(sqlString);
-			if(dataTable==null)return null;
+			if(dataTable==null||dataTable.Rows.Count==0)return null;
 			return DataTableToDataForm(dataTable);
 		}
 
@@ -535,8 +536,12 @@ namespace Eltemex.Data
 
 			XmlNode cloneXmlNode=dl.XmlEle.CloneNode(false);
 			DataList cloneDl=new DataList(cloneXmlNode.OuterXml);
-			for(int i=0,len=dl.GetItemCount();i<len;i++)cloneDl.AddItem(dl.GetItem(i));
 			string[] arrryFields=fields.Split(',');
+			for(int i=0,len=dl.GetItemCount();i<len;i++)
+			{
+				DataItem item=cloneDl.NewItem();
+				for(int j=0;j<arrryFields.Length;j++)item.SetAttr(arrryFields[j],dl.GetItem(i).GetAttr(arrryFields[j]));
+			}
 			return cloneDl;
 		}
 		#endregion
@@ -727,7 +732,7 @@ namespace Eltemex.Data
 				orderString+=pks.Keys[i]+" "+pks[i]+",";
 			}
 			if(orderString=="")return "";
-			return tmp+orderString;
+			return tmp+orderString.TrimEnd(',');
 		}
 
 		/// <summary>
@@ -1092,14 +1097,13 @@ namespace Eltemex.Data
 
 			int attrCountClone=newList.GetAttrCount();
 
-			int[] removeAttrIndexes=new int[attrCountClone-columnNames.Split(',').Length];
-			int t=0;
+			string[] keepNames=columnNames.Split(',');
+			List<int> removeAttrIndexes=new List<int>();
 			for(int i=0;i<newList.GetAttrCount();i++)
 			{
-				if(columnNames.IndexOf(newList.GetAttrName(i))==-1)
+				if(Array.IndexOf(keepNames,newList.GetAttrName(i))==-1)
 				{
-					removeAttrIndexes[t]=i;
-					t++;
+					removeAttrIndexes.Add(i);
 				}
 			}
 
@@ -1108,7 +1112,7 @@ namespace Eltemex.Data
 			for(int i=0;i<itemCountA;i++)
 			{
 				//去除要去除的属性
-				for(int j=removeAttrIndexes.Length-1;j>=0;j--)
+				for(int j=removeAttrIndexes.Count-1;j>=0;j--)
 				{
 					newList.GetItem(i).RemoveAttr(removeAttrIndexes[j]);
 				}				

@@ -22,11 +22,11 @@ namespace Eltemex.Public
         {
             Boolean fileExist = true;
 
-            ConfigPath = System.AppDomain.CurrentDomain.BaseDirectory.Replace("/", "\\");
+            ConfigPath = System.AppDomain.CurrentDomain.BaseDirectory.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
 
             while (!File.Exists(ConfigPath + ConfigureFile))
             {
-                int lastSlash = ConfigPath.LastIndexOf("\\", ConfigPath.Length - 2);
+                int lastSlash = ConfigPath.LastIndexOf(Path.DirectorySeparatorChar, ConfigPath.Length - 2);
 	
                 if (lastSlash < 0)
                 {
@@ -66,7 +66,7 @@ namespace Eltemex.Public
 
             try
             {
-                StreamReader sr = File.OpenText(ConfigPath + "\\" + ConfigureFile);
+                StreamReader sr = File.OpenText(ConfigPath + Path.DirectorySeparatorChar + ConfigureFile);
                 string xmlString = sr.ReadToEnd();
                 sr.Close();
                 cfgXmlDoc.LoadXml(xmlString);

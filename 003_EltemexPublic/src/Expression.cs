@@ -129,7 +129,7 @@ namespace Eltemex.Public
             XmlElement xmlItem = xmlExpDoc.CreateElement("Item");
             xmlExp.AppendChild(xmlItem);
             xmlItem.SetAttribute("Exp", exp);
-            xmlItem.SetAttribute("Param", rp != null ? rp : param.ToString());
+            xmlItem.SetAttribute("Param", rp != null ? rp : Convert.ToString(param));
             if (allowEmpty)
                 xmlItem.SetAttribute("AllowEmpty", "TRUE");
             else
