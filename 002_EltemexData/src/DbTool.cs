@@ -1095,8 +1095,6 @@ namespace Eltemex.Data
 			newList.XmlEle.InnerXml=list.XmlEle.InnerXml;
 
 
-			int attrCountClone=newList.GetAttrCount();
-
 			string[] keepNames=columnNames.Split(',');
 			List<int> removeAttrIndexes=new List<int>();
 			for(int i=0;i<newList.GetAttrCount();i++)

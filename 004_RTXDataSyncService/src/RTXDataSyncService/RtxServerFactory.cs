@@ -115,16 +115,8 @@ namespace RTXDataSyncService
         /// </summary>
         public static void syncMessage()
         {
-            XmlDocument doc = new XmlDocument();
-            try
-            {
-                doc.LoadXml(RootObj.GetNewMessages());
-            }
-            catch (Exception e)
-            {
-                serverMissing(e);
-                return;
-            }
+            XmlDocument doc = readServer(() => RootObj.GetNewMessages());
+            if (doc == null) return;
             DBInterface db;
             if (ConfigXml.loadConfig(ConfigXml.DB_TYPE).Equals("sqlserver"))
             {
@@ -155,16 +147,8 @@ namespace RTXDataSyncService
         /// </summary>
         public static void deleteAll()
         {
-            XmlDocument doc = new XmlDocument();
-            try
-            {
-                doc.LoadXml(DeptManagerObj.GetChildDepts(""));
-            }
-            catch (Exception e)
-            {
-                serverMissing(e);
-                return;
-            }
+            XmlDocument doc = readServer(() => DeptManagerObj.GetChildDepts(""));
+            if (doc == null) return;
             foreach (XmlElement dept in doc.DocumentElement.ChildNodes)
             {
                 string name = dept.GetAttribute("Name");
@@ -175,12 +159,23 @@ namespace RTXDataSyncService
         }
 
         /// <summary>
-        /// A failed first call to the server is reported as SyncForm reports it.
+        /// The answer to a first call to the server; a failed call is reported as SyncForm
+        /// reports a missing server, and gives null.
         /// </summary>
-        private static void serverMissing(Exception e)
+        private static XmlDocument readServer(Func<string> call)
         {
-            RTXLogInfo.log("未安装RTX服务器：" + e.Message);
-            MessageBox.Show("检测到您未启动RTX服务或未安装RTXServerSDK", "数据同步");
+            XmlDocument doc = new XmlDocument();
+            try
+            {
+                doc.LoadXml(call());
+            }
+            catch (Exception e)
+            {
+                RTXLogInfo.log("未安装RTX服务器：" + e.Message);
+                MessageBox.Show("检测到您未启动RTX服务或未安装RTXServerSDK", "数据同步");
+                return null;
+            }
+            return doc;
         }
 
         private static void deleteUsers(string deptPath)
