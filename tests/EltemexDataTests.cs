@@ -49,6 +49,9 @@ namespace Backend.Tests
             Assert.Equal("<List><Item DeptId=\"1\" /></List>", DbTool.SubDataList(new DataList("<List><Item Id=\"2\" DeptId=\"1\" Name=\"a\" /></List>"), "DeptId").ToString());
             Assert.Equal("<List><Item Name=\"Head\" /><Item Name=\"Sales\" /></List>", DbTool.FilterDataList(list, "Name").ToString());
             Assert.Equal("<List><Item Key=\"1\" Title=\"Head\" /><Item Key=\"2\" Title=\"Sales\" /></List>", DbTool.SubDataList(list, "Id,Name", "Key,Title").ToString());
+            Assert.Equal("<List><Item Name=\"a\" DeptId=\"7\" X=\"x\" /></List>", DbTool.CombineDataList(new DataList("<List><Item Name=\"a\" Id=\"1\" DeptId=\"7\" /></List>"), "Name,DeptId", new DataList("<List><Item X=\"x\" Y=\"y\" /></List>"), "X").ToString());
+            Assert.Equal(new[] { "2" }, DbTool.GetDataListIds(list, "Name", "Sales", "Sub", "Region"));
+            Assert.Empty(DbTool.GetDataListIds(list, "Name", "Sales", "Sub", ""));
             Assert.Equal("<Form><Name>Head</Name></Form>", DbTool.FilterDataForm(form, "Name").ToString());
             Assert.Same(form, DbTool.FilterDataForm(form, ""));
         }

@@ -904,9 +904,17 @@ namespace Eltemex.Data
 		/// <returns></returns>
 		public static string[] GetDataListIds(DataList list,params string[] nameAndValues)
 		{
-			string[] ids=null;
-			
-			return ids;
+			List<string> ids=new List<string>();
+			for(int i=0;i<list.GetItemCount();i++)
+			{
+				bool match=true;
+				for(int j=0;j<nameAndValues.Length;j+=2)
+				{
+					if(list.GetItem(i).GetAttr(nameAndValues[j])!=nameAndValues[j+1]) match=false;
+				}
+				if(match) ids.Add(list.GetItem(i).GetAttr("Id"));
+			}
+			return ids.ToArray();
 		}
 
 		/// <summary>
@@ -1018,16 +1026,13 @@ namespace Eltemex.Data
 			int itemCountB=listB.GetItemCount();
 			int attrCountB=listB.GetAttrCount();
 
-			int attrCountClone=newList.GetAttrCount();
-
-			int[] removeAttrIndexes=new int[attrCountClone-columnNamesA.Split(',').Length];
-			int t=0;
+			string[] keepNamesA=columnNamesA.Split(',');
+			List<int> removeAttrIndexes=new List<int>();
 			for(int i=0;i<newList.GetAttrCount();i++)
 			{
-				if(columnNamesA.IndexOf(newList.GetAttrName(i))==-1)
+				if(Array.IndexOf(keepNamesA,newList.GetAttrName(i))==-1)
 				{
-					removeAttrIndexes[t]=i;
-					t++;
+					removeAttrIndexes.Add(i);
 				}
 			}
 
@@ -1035,7 +1040,7 @@ namespace Eltemex.Data
 			for(int i=0;i<itemCountA;i++)
 			{
 				//去除要去除的属性
-				for(int j=removeAttrIndexes.Length-1;j>=0;j--)
+				for(int j=removeAttrIndexes.Count-1;j>=0;j--)
 				{
 					newList.GetItem(i).RemoveAttr(removeAttrIndexes[j]);
 				}
