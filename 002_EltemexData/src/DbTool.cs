@@ -1020,30 +1020,15 @@ namespace Eltemex.Data
 
 		public static DataList CombineDataList(DataList listA,string columnNamesA,DataList listB,string columnNamesB)
 		{
-			DataList newList=new DataList();
-			newList.XmlEle.InnerXml=listA.XmlEle.InnerXml;
+			//去除要去除的属性
+			DataList newList=SubDataList(listA,columnNamesA);
 			int itemCountA=listA.GetItemCount();
 			int itemCountB=listB.GetItemCount();
 			int attrCountB=listB.GetAttrCount();
 
-			string[] keepNamesA=columnNamesA.Split(',');
-			List<int> removeAttrIndexes=new List<int>();
-			for(int i=0;i<newList.GetAttrCount();i++)
-			{
-				if(Array.IndexOf(keepNamesA,newList.GetAttrName(i))==-1)
-				{
-					removeAttrIndexes.Add(i);
-				}
-			}
-
 			string[] columnsNamesArrayB=columnNamesB.Split(',');			
 			for(int i=0;i<itemCountA;i++)
 			{
-				//去除要去除的属性
-				for(int j=removeAttrIndexes.Count-1;j>=0;j--)
-				{
-					newList.GetItem(i).RemoveAttr(removeAttrIndexes[j]);
-				}
 				//增加要增加的属性
 				for(int j=0;j<columnsNamesArrayB.Length;j++)
 				{
