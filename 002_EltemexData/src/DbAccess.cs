@@ -353,8 +353,8 @@ namespace Eltemex.Data
 
             if (selectPos >= 0)
             {
-                int distinctPos = tempString.IndexOf("distinct");
-                if (distinctPos < 0)
+                int distinctPos = tempString.IndexOf("distinct", selectPos);
+                if (distinctPos < 0 || tempString.Substring(selectPos + 6, distinctPos - selectPos - 6).Trim() != "")
                     limitedSql = sqlString.Insert(selectPos + 6, " TOP " + count.ToString() + " ");
                 else
                     limitedSql = sqlString.Insert(distinctPos + 8, " TOP " + count.ToString() + " ");
@@ -509,7 +509,7 @@ namespace Eltemex.Data
 
 		public DataTable QueryDataTable(string sqlString,int startRecord,int maxRecord)
 		{
-            sqlString = this.InsertTopPartInSql(sqlString, 0);//use the default config
+            sqlString = this.InsertTopPartInSql(sqlString, maxRecord > 0 ? startRecord + maxRecord : 0);//the page's end, or the default config
 			sqlConn.Open();
 
 			try
@@ -539,7 +539,7 @@ namespace Eltemex.Data
 
 		public DataTable QueryDataTable(string sqlString,int startRecord,int maxRecord,out SqlDataAdapter sqlDA)
 		{
-            sqlString = this.InsertTopPartInSql(sqlString, 0);//use the default config
+            sqlString = this.InsertTopPartInSql(sqlString, maxRecord > 0 ? startRecord + maxRecord : 0);//the page's end, or the default config
 			sqlConn.Open();
 
 			try

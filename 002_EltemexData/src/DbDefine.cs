@@ -111,7 +111,7 @@ namespace Eltemex.Data
 					fieldKey += " INT ";
 					break;
 				case "long":		//Long整数
-					fieldKey += " LONG ";
+					fieldKey += " BIGINT ";
 					break;
 				case "bool":		//逻辑变量
 					fieldKey += " CHAR(1) ";
@@ -182,6 +182,7 @@ namespace Eltemex.Data
 				{
 					sqls.Add(GetTableCreateSql(newTable));
 					newDefine.Remove(newTable);
+					n--;
 				}
 			}
 
@@ -195,6 +196,7 @@ namespace Eltemex.Data
 					{	//删除的表格
 						sqls.Add( "DROP TABLE " + oldTable.GetName());
 						oldDefine.Remove(oldTable);
+						n--;
 					}
 				}
 			}
@@ -267,13 +269,13 @@ namespace Eltemex.Data
 			for(int m=0; m<delCols.GetItemCount(); m++)
 			{
 				DataItem delCol = delCols.GetItem(m);
-				mSqls[flags++] = "ALTER TABLE " + tableName + " ADD " + delCol.GetAttr("FieldKey") + " VARCHAR(500) NULL";
+				mSqls[flags++] = "ALTER TABLE " + tableName + " ADD " + GeColumnDefine(delCol).TrimEnd(',');
 			}
 
 			for(int m=0; m<modCols.GetItemCount(); m++)
 			{
 				DataItem modCol = modCols.GetItem(m);
-				mSqls[flags++] = "ALTER TABLE " + tableName + " ALTER COLUMN " + modCol.GetAttr("FieldKey") + " VARCHAR(500) NULL";
+				mSqls[flags++] = "ALTER TABLE " + tableName + " ALTER COLUMN " + GeColumnDefine(modCol).Split(',')[0];
 			}
 
 			return mSqls;

@@ -283,7 +283,7 @@ namespace Eltemex.Data
 		public DbResult InsertItem(string text,string value,string sortIndex,string subEnum)
 		{
 			//判重判断
-			string sql="SELECT * FROM EnumItem WHERE (EnumText = '"+Quote(text)+"') AND (EnumValue = '"+Quote(value)+"')";
+			string sql="SELECT * FROM EnumItem WHERE (EnumKey = '"+Quote(enumKey)+"') AND (EnumText = '"+Quote(text)+"') AND (EnumValue = '"+Quote(value)+"')";
 			if (dbAccess.CheckIsExist(sql)) return DbResult.RecordExist;
 		
 			//插入记录

@@ -97,7 +97,7 @@ namespace Eltemex.Data
 		//缓存的参数
 		static Hashtable cacheParams = new Hashtable();
 		static int refInterval=15;
-		static DateTime preRead = new DateTime(0);
+		static Hashtable cachePreReadTimes = new Hashtable();
 
 		private static string EscapeSql(string text)
 		{
@@ -203,10 +203,9 @@ namespace Eltemex.Data
 			if(cacheParams.ContainsKey(key))
 			{
 				//超时,要刷新
-				if((DateTime.Now-preRead).TotalSeconds>refInterval)
+				if((DateTime.Now-(DateTime)cachePreReadTimes[key]).TotalSeconds>refInterval)
 				{
 					cacheParams.Remove(key);
-					preRead=new DateTime(DateTime.Now.Ticks);
 					refresh = true;
 				}
 				else//直接赋值
@@ -230,6 +229,7 @@ namespace Eltemex.Data
 
 				//缓存parameter
 				cacheParams.Add(key,param);
+				cachePreReadTimes[key]=DateTime.Now;
 			}
 		}
 		

@@ -385,6 +385,7 @@ namespace Eltemex.Data
 			}
 			catch(Exception e)
 			{
+				if(e is DbException) throw;
 				ErrorLog.SysWrite(e.Source, e.Message, "函数：DbRecord.SelectRecord SQL语句:" + curSqlStr);
 				throw new DbException(DbResult.SqlError, e.Message, curSqlStr);
 			}
@@ -451,7 +452,7 @@ namespace Eltemex.Data
 		/// </summary>
 		public DbRecord CloneByNewId(string newId)
 		{
-			DbRecord newRecord = new DbRecord(dbAccess, this.tableName);
+			DbRecord newRecord = new DbRecord(dbAccess, this.tableAndFields);
 			for(int i=0; i<dataTable.Columns.Count; i++)
 			{
 				if(this[i].ToString() == "")
@@ -461,28 +462,28 @@ namespace Eltemex.Data
 			}
 			newRecord.Update(newId);
 
-			newRecord.Pks = this.pkNameValues;
+			newRecord.Pks = (string[])this.pkNameValues.Clone();
 			newRecord.pkNameValues[1] = newId;
 
 			return newRecord;
 		}
 		public DbRecord CloneByNewId(string newId, string clearColumns)
 		{
-			DbRecord newRecord = new DbRecord(dbAccess, this.TableName);
+			DbRecord newRecord = new DbRecord(dbAccess, this.tableAndFields);
 
 			string[] clearSets = clearColumns.Split(',');
 
 			for(int i=0; i<this.dataTable.Columns.Count; i++)
 			{
-				newRecord.dataRow[i] = this[i].ToString();
+				newRecord.dataRow[i] = this.dataRow[i];
 			}
 			foreach(string s in clearSets)
 			{
-				newRecord.dataRow[s] = null;
+				newRecord.dataRow[s] = System.DBNull.Value;
 			}
 			newRecord.Update(newId);
 			
-			newRecord.Pks = this.pkNameValues;
+			newRecord.Pks = (string[])this.pkNameValues.Clone();
 			newRecord.pkNameValues[1] = newId;
 
 			return newRecord;

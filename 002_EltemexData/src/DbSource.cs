@@ -132,11 +132,11 @@ namespace Eltemex.Data
 		private void ParseColumns()
 		{
 			string tempSqlText = sqlText + " OR 1=1";
-			DataRow dataRow = targetdbAccess.QueryDataRow(tempSqlText);
-			columns = new string[dataRow.Table.Columns.Count];
+			DataTable dataTable = targetdbAccess.QueryDataTable(tempSqlText,0,1);
+			columns = new string[dataTable.Columns.Count];
 			for(int i = 0; i < columns.Length ;i ++)
 			{
-				columns[i] = dataRow.Table.Columns[i].ColumnName;
+				columns[i] = dataTable.Columns[i].ColumnName;
 			}
 		}
 		#endregion

@@ -375,6 +375,7 @@ namespace Eltemex.Data
             }
             catch (Exception ex)
             {
+                dbAccess.CloseTransConn();
                 throw new DbException(DbResult.SystemError, ex.Message);
             }
         }
@@ -496,6 +497,7 @@ namespace Eltemex.Data
             }
             catch (Exception ex)
             {
+                dbAccess.CloseTransConn();
                 throw new DbException(DbResult.SystemError, ex.Message);
             }
         }
@@ -562,7 +564,9 @@ namespace Eltemex.Data
         ///	</summary>
         public DataList SelectDataList(PageIndex pageIndex, params string[] nameAndValues)
         {
-            string sqlString = DbTool.GetCountSql(tableAndFields, DbTool.GetWhereString(nameAndValues) + whereString);
+            string where = DbTool.GetWhereString(nameAndValues);
+            if (where != "" && whereString != "") where += "AND ";
+            string sqlString = DbTool.GetCountSql(tableAndFields, where + whereString);
             int totalRecordCount = (int)dbAccess.QueryValue(sqlString);
            
             pageIndex.TotalDataRecordCount = totalRecordCount;
@@ -577,7 +581,7 @@ namespace Eltemex.Data
 
             int start = pageIndex.GetRecordStart();
             int count = pageIndex.RecordCountPerPage;
-            string sql = DbTool.GetSelectSql(tableAndFields, DbTool.GetWhereString(nameAndValues) + whereString, orderBy);
+            string sql = DbTool.GetSelectSql(tableAndFields, where + whereString, orderBy);
             DataTable dataTable = dbAccess.QueryDataTable(sql, start, count);
             if (dataTable == null) return null;
             return DbTool.DataTableToDataList(dataTable);
@@ -618,7 +622,7 @@ namespace Eltemex.Data
             //采用先取所有的记录集然后取处理的记录集的时候用这个if...
             DataTable dt = dbAccess.QueryDataTable(sql);
             int totalRecordCount = dt.Rows.Count;
-            if (totalRecordCount > dbAccess.QueryMaxRecordCount)
+            if (totalRecordCount > dbAccess.QueryMaxRecordCount && dbAccess.QueryMaxRecordCount != 0)
             {
                 totalRecordCount = dbAccess.QueryMaxRecordCount;
             }
