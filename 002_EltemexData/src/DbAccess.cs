@@ -631,6 +631,8 @@ namespace Eltemex.Data
 				catch(Exception e)
 				{
 					ErrorLog.SysWrite(e.Source,e.Message,"SQL语句:" + sqlString[i]);
+					CloseTransConn();
+					throw new DbException(DbResult.SqlError,e.Message,sqlString[i]);
 				}
 			}
 			CloseTransConn();
@@ -658,6 +660,7 @@ namespace Eltemex.Data
 				catch(Exception e)
 				{
 					ErrorLog.SysWrite(e.Source,e.Message,"SQL语句:" + sqlString[i]);
+					returnValue[i]    = -1;
 				}
 			}
 			CloseTransConn();

@@ -120,7 +120,7 @@ namespace Eltemex.Data
 					fieldKey += " FLOAT ";
 					break;
 				case "double":		//双精度浮点数
-					fieldKey += " DECIMAL ";
+					fieldKey += " FLOAT(53) ";
 					break;
 				case "datetime":	//时间日期
 					fieldKey += " DATETIME ";
@@ -247,6 +247,7 @@ namespace Eltemex.Data
 						{	//属性有改变的字段
 							colFields.Remove(oldCol);
 							modCols.AddItem(newCol);
+							break;
 						}
 					}
 					//未改变的字段

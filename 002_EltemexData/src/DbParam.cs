@@ -191,6 +191,7 @@ namespace Eltemex.Data
 			int returnCount = dbAccess.ExecSql(sql);
 			if(returnCount<=0)
 				throw new DbException(DbResult.SystemError);
+			cacheParams.Remove(key);
 		}
 
 		public DbParam(DbAccess dbAccess,string key)
