@@ -27,12 +27,50 @@ namespace Backend.Tests
             Assert.Equal("Name ASC,Age DESC", exp.OrderByString);
             Assert.Throws<Exception>(() => sub.AddSortLogic("Name", "ASC"));
             Assert.Equal("", new Expression().WhereString);
+
+            Expression sized = new Expression();
+            sized.AddLogic("SellerID={S,32}", "s1");
+            Assert.Equal("( (SellerID='s1') )", sized.WhereString);
         }
 
         [Fact]
         public void ConfigFindsConfigureXmlAboveTheProgram()
         {
             Assert.Equal("Data Source=127.0.0.1;Initial Catalog=Admin", Config.Get("System", "AdminCntString"));
+        }
+
+        [Fact]
+        public void ConfigKeepsItsSettingsWhileTheFileIsUnreadable()
+        {
+            string file = Config.ConfigPath + Config.ConfigureFile;
+            string saved = File.ReadAllText(file);
+            try
+            {
+                File.WriteAllText(file, "<Configure>");
+                Thread.Sleep(1500);
+                Assert.Equal("Data Source=127.0.0.1;Initial Catalog=Admin", Config.Get("System", "AdminCntString"));
+            }
+            finally
+            {
+                File.WriteAllText(file, saved);
+            }
+        }
+
+        [Fact]
+        public void ErrorLogWritesTheEntryToTheFileWhenTheDatabaseFails()
+        {
+            string entry = "entry " + Guid.NewGuid();
+            ErrorLog.Write("ErrorLogTest", entry, "user");
+            Assert.Contains(entry, File.ReadAllText("C:\\GsErrorLog.txt", System.Text.Encoding.Unicode));
+        }
+
+        [Fact]
+        public void IdSequencesCarryAndStopAtTheirWidth()
+        {
+            Assert.Equal("00B0", IdFactory.AddSequNo("00AZ", 36));
+            Assert.Equal("100", EPCIdFactory.AddSequNo("099", 10));
+            Assert.Throws<OverflowException>(() => EPCIdFactory.AddSequNo("ZZ", 36));
+            Assert.Throws<OverflowException>(() => IdFactory.AddSequNo("99", 10));
         }
 
         static PageIndex Pages(string action, int jumpNo, int current)
@@ -98,6 +136,7 @@ namespace Backend.Tests
             Assert.False(still.CheckExpiration());
             Assert.True(still.CheckExpiration("other"));
             Assert.Null(CacheManager.Get("none", "timed"));
+            CacheManager.Clear("none");
         }
     }
 }

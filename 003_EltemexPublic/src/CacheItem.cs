@@ -158,6 +158,7 @@ namespace Eltemex.Public
 					break;
 				case CacheType.DbTableChangeExpire:
 					_dbTableNames = Convert.ToString(setting).Split(',');
+					_sqlString = null;
 					break;
 			}
 		}
@@ -228,7 +229,7 @@ namespace Eltemex.Public
 			bool isExpires = CheckExpiration();
 			if (isExpires) 
 			{
-				Childs.Clear();
+				ClearChild();
 				return true; ;
 			}
 			if (!Childs.ContainsKey(childCondition))
@@ -241,7 +242,7 @@ namespace Eltemex.Public
 			bool isExpires = CheckExpiration(condition);
 			if (isExpires) 
 			{
-				Childs.Clear();
+				ClearChild();
 				return true; ;
 			}
 			if (!Childs.ContainsKey(childCondition))
@@ -393,7 +394,7 @@ namespace Eltemex.Public
 					// This trims the trailing "OR ". With two tables the clause becomes
 					// "TableName=@TableName0 OR TableName=@TableName1 ".
 					if (where != "") where = where.Substring(0,where.Length-3);
-					// Built once on first use and reused for every later query.
+					// Built on first use and reused until Set gives other table names.
 					_sqlString = "SELECT TableName,LastModifyTime FROM SysCacheFlag WHERE " + where + " ORDER BY TableName";
 				}
 				return _sqlString;

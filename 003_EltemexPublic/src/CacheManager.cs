@@ -10,7 +10,7 @@ namespace Eltemex.Public
 	/// </summary>
 	public class CacheManager
 	{
-		private static Hashtable _groups;
+		private static Hashtable _groups = new Hashtable();
 		private static Hashtable _sessionGroup;
 
 		public static Hashtable Groups
@@ -37,7 +37,7 @@ namespace Eltemex.Public
 		{
 			lock (Groups)
 			{
-				((Hashtable)Groups[groupName]).Clear();
+				if (Groups.Contains(groupName)) ((Hashtable)Groups[groupName]).Clear();
 			}
 		}
 
@@ -101,13 +101,13 @@ namespace Eltemex.Public
 					return null;
 				}
 				// Each session gets its own Hashtable, created on first access.
-				_sessionGroup = (Hashtable)HttpContext.Current.Session["__CACHEGROUP"];
-				if (_sessionGroup == null) 
+				Hashtable group = (Hashtable)HttpContext.Current.Session["__CACHEGROUP"];
+				if (group == null) 
 				{
-					_sessionGroup = new Hashtable();
-					HttpContext.Current.Session["__CACHEGROUP"] = _sessionGroup;
+					group = new Hashtable();
+					HttpContext.Current.Session["__CACHEGROUP"] = group;
 				}
-				return _sessionGroup;
+				return group;
 			}
 		}
 

@@ -61,15 +61,16 @@ namespace Eltemex.Public
 
         static void RefreshConfigure()
         {
-            cfgXmlDoc = new XmlDocument();
-            cfgXmlDoc.XmlResolver = null;
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
 
             try
             {
                 StreamReader sr = File.OpenText(ConfigPath + Path.DirectorySeparatorChar + ConfigureFile);
                 string xmlString = sr.ReadToEnd();
                 sr.Close();
-                cfgXmlDoc.LoadXml(xmlString);
+                doc.LoadXml(xmlString);
+                cfgXmlDoc = doc;
 
             }
             catch (Exception ex)

@@ -156,8 +156,10 @@ namespace Eltemex.Public
                 {
                     cntCmd.ConnectionString = Eltemex.Public.Config.Get(appName, paramName);
                     cntCmd.Open();
-                    SqlCommand Cmd = new SqlCommand(" Update SysGlobalId Set  SequNo=@SequNo  Where IdKey=@IdKey",cntCmd);
+                    //只在序列仍为curSequNo时更新，期间被别人改过则不更新
+                    SqlCommand Cmd = new SqlCommand(" Update SysGlobalId Set  SequNo=@SequNo  Where IdKey=@IdKey AND SequNo=@CurSequNo",cntCmd);
                     Cmd.Parameters.AddWithValue("@SequNo", updateSequNo ?? "");
+                    Cmd.Parameters.AddWithValue("@CurSequNo", curSequNo ?? "");
                     Cmd.Parameters.AddWithValue("@IdKey", idKey ?? "");
                     if (Cmd.ExecuteNonQuery() > 0)
                     { 
@@ -301,6 +303,7 @@ namespace Eltemex.Public
 		/// <returns>-1:系统错误,0:记录不存在,1:删除成功</returns>
         public int Delete(string key)
 		{
+			key = Func.FullKey(key);
 			SqlConnection sqlCmd =new SqlConnection();
 			try
 			{
@@ -336,13 +339,13 @@ namespace Eltemex.Public
 			{
 				sqlCmd.ConnectionString=cntString;
 				sqlCmd.Open();
-				string strSQL="SELECT ParamValue FROM Parameter WHERE ParamKey = 'System.AutoIdSequNo'";
-				SqlCommand Cmd = new SqlCommand(strSQL,sqlCmd);
+				trans = sqlCmd.BeginTransaction();
+				//锁住该行直到提交，并发的调用读不到同一个序列
+				string strSQL="SELECT ParamValue FROM Parameter WITH (UPDLOCK) WHERE ParamKey = 'System.AutoIdSequNo'";
+				SqlCommand Cmd = new SqlCommand(strSQL,sqlCmd,trans);
 				string sequNo = (string)Cmd.ExecuteScalar();
 				
 				string nextSequNo = EPCIdFactory.AddSequNo(sequNo,36);
-
-				trans = sqlCmd.BeginTransaction();
 
 				strSQL = "UPDATE Parameter SET ParamValue=@ParamValue WHERE ParamKey = 'System.AutoIdSequNo'";
 				Cmd = new SqlCommand(strSQL,sqlCmd);
@@ -433,6 +436,7 @@ namespace Eltemex.Public
 			{
 				if(seqArr[i] + add >=incress )
 				{
+					if (i == 0) throw new OverflowException("序列已到最大值: " + sequNo);
 					seqArr[i] = 0;
 				}
 				else
@@ -457,16 +461,18 @@ namespace Eltemex.Public
 		{
 			SqlConnection sqlCmd = new SqlConnection(cntString);
 			SqlTransaction trans = null;
+			SqlDataReader dr = null;
 
 			try
 			{
 				sqlCmd.Open();
-				string strSQL="SELECT * FROM SysGlobalId WHERE IdKey=@IdKey";
+				//锁住该行直到提交，并发的调用读不到同一个序列
+				string strSQL="SELECT * FROM SysGlobalId WITH (UPDLOCK) WHERE IdKey=@IdKey";
 				trans = sqlCmd.BeginTransaction();
 
 				SqlCommand Cmd = new SqlCommand(strSQL,sqlCmd,trans);
 				Cmd.Parameters.AddWithValue("@IdKey", key ?? "");
-				SqlDataReader dr = Cmd.ExecuteReader();
+				dr = Cmd.ExecuteReader();
 				dr.Read();
 
 				string id =(string) dr["Id"];
@@ -507,7 +513,10 @@ namespace Eltemex.Public
 			}
 			catch(Exception ex)
 			{
-				trans.Rollback();
+				if(dr != null)
+					dr.Close();
+				if(trans !=null)
+					trans.Rollback();
 				ErrorLog.SysWrite("EPCIdFactory.GetIDValue",ex.Message+"/"+ex.ToString());
 				return null;
 			}
@@ -521,6 +530,7 @@ namespace Eltemex.Public
 		{
 			SqlConnection sqlCmd = new SqlConnection(cntString);
 			SqlTransaction trans = null;
+			SqlDataReader dr = null;
 			string[] outArr;
 
 			try
@@ -528,12 +538,12 @@ namespace Eltemex.Public
 				sqlCmd.Open();
 				outArr = new string[num];
 
-				string strSQL="SELECT * FROM SysGlobalId WHERE IdKey=@IdKey";
+				string strSQL="SELECT * FROM SysGlobalId WITH (UPDLOCK) WHERE IdKey=@IdKey";
 				trans = sqlCmd.BeginTransaction();
 
 				SqlCommand Cmd = new SqlCommand(strSQL,sqlCmd,trans);
 				Cmd.Parameters.AddWithValue("@IdKey", key ?? "");
-				SqlDataReader dr = Cmd.ExecuteReader();
+				dr = Cmd.ExecuteReader();
 				dr.Read();
 
 				string id =(string) dr["Id"];
@@ -547,7 +557,11 @@ namespace Eltemex.Public
 
 				for(int i=0; i<num; i++)
 				{
-					sequNo = AddSequNo(sequNo,numBase);
+					//decimal
+					if(type.ToUpper() == "CMD")
+						sequNo = Convert.ToString(Convert.ToInt64(sequNo) + 1);
+					else
+						sequNo = AddSequNo(sequNo,numBase);
 
 					outArr[i] = prefix+sequNo;
 				}
@@ -570,7 +584,10 @@ namespace Eltemex.Public
 			}
 			catch(Exception ex)
 			{
-				trans.Rollback();
+				if(dr != null)
+					dr.Close();
+				if(trans !=null)
+					trans.Rollback();
 				ErrorLog.SysWrite("EPCIdFactory.GetMultiIDValue",@"发生错误!");
 				return null;
 			}

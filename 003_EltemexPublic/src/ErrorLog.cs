@@ -93,6 +93,7 @@ namespace Eltemex.Public
 			catch (Exception)
 			{
 				SysWrite("ErrorLog.ExecuteSQL","错误日志数据库写入失败!");
+				SysWrite(errSrc,errMsg,userMsg + "\n堆栈跟踪：" + stackTrace);
 			}
 			finally
 			{

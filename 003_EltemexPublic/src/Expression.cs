@@ -240,7 +240,7 @@ namespace Eltemex.Public
                                         break;
                                 }
 
-                                string paraS = "{" + xx + "}";
+                                string paraS = strRow.Substring(strRow.IndexOf("{"), strRow.IndexOf("}") - strRow.IndexOf("{") + 1);
                                 string paraR = sign + xmlItem.GetAttribute("Param") + signE;
 
                                 string strN = strRow.Replace(paraS, paraR);

@@ -255,6 +255,7 @@ namespace Eltemex.Public
 		/// </returns>
 		public int Delete(string key)
 		{
+			key=Func.FullKey(key);
 			SqlConnection cnt = new SqlConnection();
 			try 
 			{
@@ -264,8 +265,6 @@ namespace Eltemex.Public
 				cnt.Open();
 				SqlCommand cmd=new SqlCommand(sql,cnt);
 				cmd.Parameters.AddWithValue("@IdKey",key ?? "");
-				// The key is used exactly as given; unlike Update it is not passed through
-				// Func.FullKey.
 				int result=cmd.ExecuteNonQuery();
 				return result;
 			}
@@ -291,16 +290,15 @@ namespace Eltemex.Public
 				sqlCnt.ConnectionString=cntString;
 				sqlCnt.Open();
                     
-				//取得原始序列
-				string tempSql="SELECT ParamValue FROM Parameter WHERE ParamKey = 'System.AutoIdSequNo'";
-				SqlCommand cmdTemp=new SqlCommand(tempSql,sqlCnt);
-				string sequNo=(string)cmdTemp.ExecuteScalar();
-				// The next value is computed before the transaction starts, so two concurrent
-				// calls can read the same sequence number.
-				string newSequNo=AddSequNo(sequNo,36);
-
 				//开始事务
 				trans=sqlCnt.BeginTransaction();
+				//取得原始序列
+				string tempSql="SELECT ParamValue FROM Parameter WITH (UPDLOCK) WHERE ParamKey = 'System.AutoIdSequNo'";
+				SqlCommand cmdTemp=new SqlCommand(tempSql,sqlCnt,trans);
+				string sequNo=(string)cmdTemp.ExecuteScalar();
+				// The row stays locked until the commit, so two concurrent calls cannot read the
+				// same sequence number.
+				string newSequNo=AddSequNo(sequNo,36);
 				//更新Parameter
 				tempSql="UPDATE Parameter SET ParamValue=@ParamValue WHERE ParamKey = 'System.AutoIdSequNo'";
 				cmdTemp=new SqlCommand(tempSql,sqlCnt);
@@ -418,10 +416,11 @@ namespace Eltemex.Public
 			{
 				// Carry step: a digit that would reach the base wraps to 0 and the carry moves one
 				// place left; the first digit that can absorb it ends the loop. Example in base
-				// 36: "00AZ" becomes "00B0", and "ZZ" wraps all the way to "00" with no extra
-				// digit added.
+				// 36: "00AZ" becomes "00B0"; "ZZ", the last value of its width, throws instead of
+				// wrapping to "00" and issuing the old values again.
 				if (curInt[i]+step>=incress)
 				{
+					if (i==0) throw new OverflowException("序列已到最大值: "+sequNo);
 					curInt[i]=0;
 				}
 				else
@@ -434,7 +433,7 @@ namespace Eltemex.Public
 			//返回值
 			string newSequNo="";
 			// The result has the same length as the input, so the width of the stored SequNo fixes
-			// how many distinct values a key can produce before it wraps.
+			// how many distinct values a key can produce.
 			for (int i=0;i<sequNo.Length;i++)
 			{
 				newSequNo = newSequNo + ConvInt(curInt[i]).ToString();
@@ -449,10 +448,12 @@ namespace Eltemex.Public
 		{
 			SqlConnection sqlCnt=new SqlConnection(cntString);
 			SqlTransaction trans=null;
+			SqlDataReader dr=null;
 			try 
 			{
 				sqlCnt.Open();
-				string sql="SELECT * FROM SysGlobalId WHERE IdKey=@IdKey";
+				//锁住该行直到提交，并发的调用读不到同一个序列
+				string sql="SELECT * FROM SysGlobalId WITH (UPDLOCK) WHERE IdKey=@IdKey";
 				// The read and the write-back share one transaction, so a failure before Commit
 				// leaves the stored SequNo unchanged.
 				trans=sqlCnt.BeginTransaction();
@@ -460,7 +461,7 @@ namespace Eltemex.Public
 				sqlComm.Parameters.AddWithValue("@IdKey",key ?? "");
 				//获得数据
                     
-				SqlDataReader dr=sqlComm.ExecuteReader();
+				dr=sqlComm.ExecuteReader();
 				// Read's result is not checked; an unknown key makes the next column read throw,
 				// which ends in the catch block returning null.
 				dr.Read();
@@ -509,6 +510,7 @@ namespace Eltemex.Public
 			}
 			catch(Exception e) 
 			{
+				if (dr!=null) dr.Close();
 				if (trans!=null) trans.Rollback();
 				ErrorLog.SysWrite("IdFactory.GetIDValue",e.Message+"/"+e.ToString());
 				return null;
@@ -527,19 +529,20 @@ namespace Eltemex.Public
 		{
 			SqlConnection sqlCnt=new SqlConnection(cntString);
 			SqlTransaction trans=null;
+			SqlDataReader dr=null;
 			try 
 			{
 				sqlCnt.Open();
 				//-生成num个字符串数组
 				string[] strMultiID = new string[num];
                         
-				string sql="SELECT * FROM SysGlobalId WHERE IdKey=@IdKey";
+				string sql="SELECT * FROM SysGlobalId WITH (UPDLOCK) WHERE IdKey=@IdKey";
 				trans=sqlCnt.BeginTransaction();
 				SqlCommand  sqlComm=new SqlCommand(sql,sqlCnt,trans);
 				sqlComm.Parameters.AddWithValue("@IdKey",key ?? "");
 				//获得数据
                     
-				SqlDataReader dr=sqlComm.ExecuteReader();
+				dr=sqlComm.ExecuteReader();
 				dr.Read();
 				string id=(string)(dr["Id"]);
 				string prefix=(string)(dr["Prefix"]);
@@ -553,11 +556,14 @@ namespace Eltemex.Public
 				}
 
 				// Each value is derived from the one before it, and only the last is saved, so one
-				// call reserves num consecutive values. Unlike GetIDValue this path has no CMD
-				// branch, so CMD keys also advance by digit carry here.
+				// call reserves num consecutive values. CMD keys count as a plain integer, as in
+				// GetIDValue.
 				for (int i=0; i<num; i++)
 				{
-					tmpSequNo=AddSequNo(tmpSequNo,codeNum);
+					if (codetype.ToUpper()=="CMD")
+						tmpSequNo=Convert.ToString(Convert.ToInt64(tmpSequNo)+1);
+					else
+						tmpSequNo=AddSequNo(tmpSequNo,codeNum);
 					strMultiID[i]=prefix+tmpSequNo;
 				}
 				string curSequNo = tmpSequNo;
@@ -577,6 +583,7 @@ namespace Eltemex.Public
 			}
 			catch(Exception e) 
 			{
+				if (dr!=null) dr.Close();
 				if (trans!=null) trans.Rollback();
 				ErrorLog.SysWrite("IdFactory.GetMultiIDValue","发生错误!");
 				return null;

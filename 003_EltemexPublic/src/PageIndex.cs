@@ -103,7 +103,7 @@ namespace Eltemex.Public{
 		public int MaxRecordCount
 		{
 			set{
-				if(value > 100)
+				if(value < 0)
 					value = 0;
 				maxRecordCount = value;}
 			get{return maxRecordCount;}
@@ -183,6 +183,7 @@ namespace Eltemex.Public{
 					if (jumpNo < totalPageCount)
 					{
 						curPageNo = jumpNo;
+						curPageRecordCount = recordCountPerPage;
 						break;
 					}
 					curPageNo = totalPageCount;

@@ -96,8 +96,8 @@ namespace Eltemex.Public
 			{
 				retValue+=this.Keys[i]+gapChar+HttpUtility.UrlEncode(this.Get(i))+divChar;
 			}
-			// Removes the final divider character.
-			return retValue.Substring(0,retValue.Length-1);
+			// Removes the final divider.
+			return retValue.Substring(0,retValue.Length-divChar.Length);
 		}
 	}
 }
