@@ -41,7 +41,8 @@ namespace Eltemex.Public
             }
             catch (Exception ex)
             {
-                ErrorLog.SysWrite("EPCIdFactory", "构造函数错误!", "");
+                ErrorLog.SysWrite("EPCIdFactory", "构造函数错误!", ex.Message);
+                throw;
             }
         }
         protected EPCIdFactory()

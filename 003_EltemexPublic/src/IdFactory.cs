@@ -29,13 +29,14 @@ namespace Eltemex.Public
 		{
 			try 
 			{
-				// Only the connection string is loaded here; a failure is logged and leaves
-				// cntString null, so later calls on this instance fail.
+				// Only the connection string is loaded here; a failure is logged and thrown on
+				// to the caller.
 				cntString=Config.Get(appName,paramName);
 			}
 			catch(Exception e) 
 			{
-				ErrorLog.SysWrite("IdFactory","构造函数错误!","");
+				ErrorLog.SysWrite("IdFactory","构造函数错误!",e.Message);
+				throw;
 			}
                     
 		}
