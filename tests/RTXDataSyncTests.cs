@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using RTXDataSyncConfig;
@@ -21,7 +22,7 @@ namespace Backend.Tests
         {
             XmlDocument doc = new XmlDocument();
             doc.LoadXml("<RTXServer><Department Name=\"总部\"><User Name=\"u1\"/></Department><Department Name=\"旧部门\"><User Name=\"old\"/></Department>"
-                + "<Account Name=\"u1\" AuthType=\"1\" EMail=\"old@a.cn\"/><Account Name=\"old\" AuthType=\"1\"/></RTXServer>");
+                + "<Account Name=\"u1\" AuthType=\"1\" EMail=\"old@a.cn\" QQ=\"10001\"/><Account Name=\"old\" AuthType=\"1\"/></RTXServer>");
             Source.SaveRtx(doc);
         }
 
@@ -38,6 +39,7 @@ namespace Backend.Tests
             EarlierRtx();
             ForbiddenUserClass.saveConfig("王五");
             ConfigXml.save("INITPWD", "123456");
+            ConfigXml.save("PHONE", "0");
             Ui.Run(() =>
             {
                 SyncForm form = new SyncForm();
@@ -49,6 +51,7 @@ namespace Backend.Tests
             Assert.Null(Source.Account("old", "Name"));
             Assert.Null(Source.Account("u3", "Name"));
             Assert.Equal("u1@a.cn", Source.Account("u1", "EMail"));
+            Assert.Equal("10001", Source.Account("u1", "QQ"));
             Assert.Equal("上海", Source.Account("u2", "Address"));
             Assert.Equal("123456", Source.Account("u2", "Password"));
         }
@@ -147,6 +150,9 @@ namespace Backend.Tests
         public void ThirdAuthLoadsAndSavesEachAuthTypeAndRefusesAnEmptyAddress()
         {
             ConfigXml.save("THIRD_AUTH_SQL", "select password from user where user_accounts = @username");
+            ConfigXml.save("START_APP", "0");
+            ConfigXml.save(ConfigXml.THREADS, "5");
+            ConfigXml.save("INITPWD", "abc");
             Ui.Answer = DialogResult.No;
             Ui.Run(() =>
             {
@@ -157,6 +163,9 @@ namespace Backend.Tests
                 Assert.Equal("WEBSERVICE认证", type.Text);
                 Assert.Equal(ConfigXml.loadConfig("THIRD_AUTH_WEBSERVICE"), address.Text);
                 Assert.Equal("UserLogin", Ui.Get<TextBox>(form, "txtmethod").Text);
+                Assert.False(Ui.Get<CheckBox>(form, "cboStartApp").Checked);
+                Assert.Equal("5", Ui.Get<TextBox>(form, "txtThreads").Text);
+                Assert.Equal("abc", Ui.Get<TextBox>(form, "textDefaultPwd").Text);
 
                 type.SelectedItem = "HTTP认证";
                 Assert.Equal(ConfigXml.loadConfig("THIRD_AUTH_ADDRESS_HTTP"), address.Text);
@@ -166,6 +175,7 @@ namespace Backend.Tests
                 Assert.Equal("http://127.0.0.1/login", ConfigXml.loadConfig("THIRD_AUTH_ADDRESS_HTTP"));
                 Assert.Equal("POST", ConfigXml.loadConfig("HTTPMETHOD"));
                 Assert.Equal("HTTP认证", ConfigXml.loadConfig("AUTH_TYPE"));
+                Assert.Equal(new[] { "0", "5", "abc" }, new[] { ConfigXml.loadConfig("START_APP"), ConfigXml.loadConfig(ConfigXml.THREADS), ConfigXml.loadConfig("INITPWD") });
 
                 type.SelectedItem = "WEBSERVICE认证";
                 Ui.Get<TextBox>(form, "txtmethod").Text = "Login";
@@ -217,6 +227,9 @@ namespace Backend.Tests
                 conn.Text = Source.Connection.Replace("Password=rtx", "Password=wrong");
                 Ui.Call(form, "btnbutton_Click");
                 Assert.Equal("MySql数据库连接失败！", Ui.Messages[4]);
+                Assert.Null(Ui.Open<DataConfigForm>());
+                conn.Text = Source.Connection;
+                Ui.Call(form, "btnbutton_Click");
                 Assert.NotNull(Ui.Open<DataConfigForm>());
             });
         }
@@ -311,6 +324,13 @@ namespace Backend.Tests
             Assert.Single(logins);
             Assert.Equal("pc", logins[0].mode);
             Assert.Equal("logout", db.querySLogData("", "注销", "", "")[0].loginAction);
+
+            db.QueryDataTable("select 1");
+            db.buildDatabase();
+            Source.Sql("DROP TABLE " + db.getTodayTable());
+            typeof(DBMySqlControl).GetField("beforeYear", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(db, DateTime.Now.AddYears(-1));
+            typeof(DBMySqlControl).GetMethod("TimeEvent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(db, new object[] { null, null });
+            Assert.True(db.checkExistSqlServerDb("IM_LOG_" + DateTime.Now.Year));
         }
     }
 }

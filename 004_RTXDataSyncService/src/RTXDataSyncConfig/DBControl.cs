@@ -55,18 +55,17 @@ namespace RTXDataSyncConfig
             int minute = now.Minute;
             now = DateTime.Now;
             int second = now.Second;
-            // Fires only when the current time is exactly 00:00:00 on 1 January of the year after
-            // beforeYear; with a one-second interval, a tick that skips that second never creates
-            // the new table.
-            if ((((((year + 1) == currentYear) && (month == 1)) && ((day == 1) && (hour == 0))) && (minute == 0)) && (second == 0))
+            // Fires on the first tick in a year later than beforeYear, so a late or skipped tick
+            // still creates the new table.
+            if (currentYear > year)
             {
                 now = DateTime.Now;
                 string yearText = now.ToString("yyyy");
                 this.todayTable = "IM_LOG_" + yearText;
                 this.buildDatabase();
-                // Resetting beforeYear to yesterday keeps the year check false for the rest of the
-                // new year, so the table is built at most once per rollover.
-                this.beforeYear = DateTime.Now.AddDays(-1.0);
+                // Resetting beforeYear to now keeps the year check false for the rest of the new
+                // year, so the table is built once per rollover.
+                this.beforeYear = DateTime.Now;
             }
         }
 
@@ -194,8 +193,10 @@ namespace RTXDataSyncConfig
                 dbUrl = ConfigXml.loadConfig(ConfigXml.DB_URL_CONN_MYSQL);
             }
             // Replaces the shared dbAccess with a new instance each time it is called, so any
-            // prior query connection is no longer the one used by close.
+            // prior query connection is no longer the one used by close; the record cap of
+            // initConn is set again.
             this.dbAccess = new Eltemex.Data.DbAccess(dbUrl);
+            this.dbAccess.QueryMaxRecordCount = 0;
             try
             {
                 table = this.dbAccess.QueryDataTable(sql);
@@ -429,9 +430,9 @@ namespace RTXDataSyncConfig
             }
             catch (Exception exception)
             {
-                // Failures are logged and not rethrown, so callers cannot tell a failed backup
-                // from a successful one.
+                // Failures are logged and rethrown to the caller.
                 RTXLogInfo.log("备份失败，错误信息：" + exception.Message);
+                throw;
             }
             finally
             {

@@ -20,8 +20,8 @@ namespace RTXDataSyncConfig
 
         private MySqlConnection dbAccess = null;
         /// <summary>
-        /// Starts at yesterday so that beforeY + 1 equals the current year only when a year has
-        /// turned since the last table was made.
+        /// Starts at yesterday so that the current year is later than beforeY only when a year
+        /// has turned since the last table was made.
         /// </summary>
         private DateTime beforeYear = DateTime.Now.AddDays(-1);
         private string todayTable;
@@ -34,8 +34,7 @@ namespace RTXDataSyncConfig
         {
             aTimer = new System.Timers.Timer();
             aTimer.Elapsed += new ElapsedEventHandler(TimeEvent);
-            // Ticks every second because the rollover check below needs the clock at exactly
-            // 00:00:00; a tick that skips that second misses the new table until restart.
+            // Ticks every second; the first tick of a new year creates its table.
             aTimer.Interval = 1000;
             aTimer.AutoReset = true;
             aTimer.Enabled = true;
@@ -56,16 +55,14 @@ namespace RTXDataSyncConfig
             int hour = DateTime.Now.Hour;
             int minute = DateTime.Now.Minute;
             int second = DateTime.Now.Second;
-            // All six parts come from separate DateTime.Now reads, so a tick straddling a second
-            // boundary can mix values.
-            if ((beforeY + 1) == year && month == 1 && day == 1 && hour == 0 && minute == 0 && second == 0) //判断当前时间是否是新一年的1月1日0:00:00
+            if (year > beforeY) //判断是否已到新的一年
             {
                 string ystr = DateTime.Now.ToString("yyyy");
                 todayTable = "IM_LOG_" + ystr;
                 buildDatabase();
-                // Yesterday again, so beforeY + 1 no longer matches this year and the table is
-                // built only once per rollover.
-                beforeYear = DateTime.Now.AddDays(-1);
+                // Now, so the check stays false for the rest of this year and the table is built
+                // once per rollover.
+                beforeYear = DateTime.Now;
             }
         }
 
@@ -518,8 +515,9 @@ namespace RTXDataSyncConfig
             }
             catch (Exception err)
             {
-                // Failures are only logged; the caller is not told the backup failed.
+                // Failures are logged and rethrown to the caller.
                 RTXLogInfo.log("备份失败，错误信息：" + err.Message);
+                throw;
             }
             finally
             {
@@ -618,6 +616,8 @@ namespace RTXDataSyncConfig
 
 
             }
+            dataread.Close();
+            dbAccess.Close();
             return list;
         }
     }

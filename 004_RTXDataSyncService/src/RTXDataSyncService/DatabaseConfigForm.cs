@@ -87,6 +87,7 @@ namespace RTXDataSyncService
                     {
                         MessageBox.Show("MySql数据库连接失败！", "数据同步");
                     }
+                    return;
                 }
                 DataConfigForm dataconfig = new DataConfigForm();
                 dataconfig.Show();

@@ -15,7 +15,7 @@ namespace RTXDataSyncService{
       private String textDbPath = "";
       private String isUseThirdAuth = "";
       private String isUseLocalAuth = "";
-      private String auth = "";
+      private String auth = "0";
 
       private String initpwd = "";
       private String pwdtype = "";
@@ -43,7 +43,8 @@ namespace RTXDataSyncService{
           //认证方式 isUseLocalAuth-本地认证 isUseThirdAuth-域认证
           isUseThirdAuth = ConfigXml.loadConfig("USE_THIRD_AUTH");
           isUseLocalAuth = ConfigXml.loadConfig("USE_LOCAL_AUTH");
-          // Local authentication takes precedence when both flags are "1".
+          // Local authentication takes precedence when both flags are "1", and is kept when
+          // neither is.
           if (isUseLocalAuth.Equals("1")) {
             //本地认证auth=0
             auth = "0";
@@ -333,15 +334,12 @@ namespace RTXDataSyncService{
         String strJobTitle = "";
         String strPosition = "";
         int lSalutation = 0;
-        // Current detail values are read from the server only when all six flags are "1"; in any
-        // other combination, fields not taken from the source are written as empty strings or
-        // zero.
-        if (mobile == "1" && this.email == "1" && this.phone == "1" && syncAddress == "1" && position == "1" && postcode == "1") {
-          //获取不用修改的信息
-          UserManagerObj.GetUserDetailInfo(user.bstrUserName, out lGender, out shBirthYear, out shBirthDay, out strQQ, out strHomePage, out strFax,
-                                          out strAddress, out strPostalCode, out strCompanyTelephone, out strCompanyAddress, out strCompanyPostalCode, out strJobTitle, out strPosition, out lSalutation);
-          System.Threading.Thread.Sleep(Convert.ToInt32(inerviewTime));
-        }
+        // Current detail values are read from the server, so fields not taken from the source
+        // keep what the user has.
+        //获取不用修改的信息
+        UserManagerObj.GetUserDetailInfo(user.bstrUserName, out lGender, out shBirthYear, out shBirthDay, out strQQ, out strHomePage, out strFax,
+                                        out strAddress, out strPostalCode, out strCompanyTelephone, out strCompanyAddress, out strCompanyPostalCode, out strJobTitle, out strPosition, out lSalutation);
+        System.Threading.Thread.Sleep(Convert.ToInt32(inerviewTime));
 
         //地址
         if (syncAddress == "1") {

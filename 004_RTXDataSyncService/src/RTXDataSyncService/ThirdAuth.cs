@@ -50,9 +50,9 @@ namespace RTXDataSyncService {
         private void ThirdAuth_Load(object sender, EventArgs e) {
             string authType = ConfigXml.loadConfig("AUTH_TYPE");
             string startApp = ConfigXml.loadConfig("START_APP");
-            if (startApp == "1") {
-                cboStartApp.Checked = true;
-            }
+            cboStartApp.Checked = startApp == "1";
+            txtThreads.Text = ConfigXml.loadConfig(ConfigXml.THREADS);
+            textDefaultPwd.Text = ConfigXml.loadConfig("INITPWD");
             comboBoxAuthType.Text = authType;
             if (ConfigXml.loadConfig("USE_THIRD_AUTH") == "1") {
                 //是第三方认证接口
@@ -85,7 +85,6 @@ namespace RTXDataSyncService {
                 label6.Enabled = false;
                 comboBoxAuthType.Enabled = false;
                 checkBox1.Checked = true;
-                textDefaultPwd.Text = ConfigXml.loadConfig("INITPWD");
             }
             // Any PWD_TYPE other than "plain", "otherpwdtype" included, is shown as MD5.
             if (ConfigXml.loadConfig("PWD_TYPE") == "plain") {
@@ -121,6 +120,7 @@ namespace RTXDataSyncService {
                 txtParam.Text = ConfigXml.loadConfig("HTTP_INTERFACE_PARAM");
                 lbladd.Text = "HTTP认证地址：";
                 label1.Visible = true;
+                label1.Text = "方法类型：";
                 comboBox1.Visible = true;
                 comboBox1.Enabled = true;
                 txtmethod.Visible = false;
