@@ -83,6 +83,12 @@ namespace Backend.Tests
                 Assert.Equal("127.0.0.2", Ui.Get<TextBox>(again, "txtRTXSIP").Text);
                 Assert.Equal("8010", Ui.Get<TextBox>(again, "txtRTXSPort").Text);
                 Assert.Equal("@", Ui.Get<TextBox>(again, "txtSigns").Text);
+
+                Ui.Get<TextBox>(again, "txtRTXSPort").Text = "80000";
+                Ui.Call(again, "btnSave_Click");
+                StatePerceptForm badPort = new StatePerceptForm();
+                Ui.Call(badPort, "StatePerceptForm_Load");
+                Assert.Equal("80000", Ui.Get<TextBox>(badPort, "txtRTXSPort").Text);
             });
         }
 

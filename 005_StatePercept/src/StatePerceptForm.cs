@@ -33,9 +33,11 @@ namespace StatePercept
 
             RootObj = new RTXSAPILib.RTXSAPIRootObjClass();
             RootObj.ServerIP = this.txtRTXSIP.Text;
-            // Convert.ToInt16 throws on empty or non-numeric text, and on values above 32767. This
-            // runs outside the try below, so Load fails.
-            RootObj.ServerPort = Convert.ToInt16(this.txtRTXSPort.Text);
+            // A port that is not a number up to 32767 is set as 0, so Load goes on and the saved
+            // text stays in its field to be corrected.
+            short port;
+            short.TryParse(this.txtRTXSPort.Text, out port);
+            RootObj.ServerPort = port;
 
 
             try
@@ -136,8 +138,9 @@ namespace StatePercept
 
 
             }
-            catch
+            catch (System.Exception ex)
             {
+                LogInfo.log("启动服务异常:" + ex.Message);
                 MessageBox.Show("启动服务异常!\n请查看日志...");
             }
         }
@@ -168,8 +171,9 @@ namespace StatePercept
 
 
             }
-            catch
+            catch (System.Exception ex)
             {
+                LogInfo.log("停止服务异常:" + ex.Message);
                 MessageBox.Show("停止服务异常!\n请查看日志...");
             }
         }
