@@ -325,8 +325,6 @@ namespace Backend.Tests
             Assert.Equal("pc", logins[0].mode);
             Assert.Equal("logout", db.querySLogData("", "注销", "", "")[0].loginAction);
 
-            db.QueryDataTable("select 1");
-            db.buildDatabase();
             Source.Sql("DROP TABLE " + db.getTodayTable());
             typeof(DBMySqlControl).GetField("beforeYear", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(db, DateTime.Now.AddYears(-1));
             typeof(DBMySqlControl).GetMethod("TimeEvent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(db, new object[] { null, null });
