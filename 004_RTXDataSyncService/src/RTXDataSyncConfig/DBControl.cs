@@ -44,17 +44,7 @@ namespace RTXDataSyncConfig
         {
             int year = this.beforeYear.Year;
             DateTime now = DateTime.Now;
-            int month = now.Month;
-            now = DateTime.Now;
             int currentYear = now.Year;
-            now = DateTime.Now;
-            int day = now.Day;
-            now = DateTime.Now;
-            int hour = now.Hour;
-            now = DateTime.Now;
-            int minute = now.Minute;
-            now = DateTime.Now;
-            int second = now.Second;
             // Fires on the first tick in a year later than beforeYear, so a late or skipped tick
             // still creates the new table.
             if (currentYear > year)

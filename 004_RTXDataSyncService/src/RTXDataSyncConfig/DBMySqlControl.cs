@@ -49,12 +49,7 @@ namespace RTXDataSyncConfig
         {
             int beforeY = beforeYear.Year;
 
-            int month = DateTime.Now.Month;
             int year = DateTime.Now.Year;
-            int day = DateTime.Now.Day;
-            int hour = DateTime.Now.Hour;
-            int minute = DateTime.Now.Minute;
-            int second = DateTime.Now.Second;
             if (year > beforeY) //判断是否已到新的一年
             {
                 string ystr = DateTime.Now.ToString("yyyy");
