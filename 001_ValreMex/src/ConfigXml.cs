@@ -65,48 +65,48 @@ namespace ValreMex
                 ip.InnerText = "127.0.0.1";
                 XmlNode port = xc.CreateElement(RTX_SERVER_PORT);
                 port.InnerText = "8006";
-                XmlNode DB_URL = xc.CreateElement(DB_URL_CONN);
-                 DB_URL.InnerText = "Data Source=203.0.113.10;User ID=RTXUSER;PWD=<password>;Initial Catalog=RTX;Persist Security Info=False;Pooling=true;Min Pool Size=5;Max Pool Size=50;";
+                XmlNode dbUrl = xc.CreateElement(DB_URL_CONN);
+                 dbUrl.InnerText = "Data Source=203.0.113.10;User ID=RTXUSER;PWD=<password>;Initial Catalog=RTX;Persist Security Info=False;Pooling=true;Min Pool Size=5;Max Pool Size=50;";
 
-                 XmlNode db_type = xc.CreateElement(DB_TYPE);
-                 db_type.InnerText = "sqlserver";
-                 XmlNode security_path = xc.CreateElement(SECURITY_PATH);
-                 security_path.InnerText = "D:/Program Files/Tencent/RTXServer/Logs/Security/";
-                 XmlNode syc_exe_log = xc.CreateElement(SYC_EXE_LOG);
-                 syc_exe_log.InnerText = "True";
+                 XmlNode dbType = xc.CreateElement(DB_TYPE);
+                 dbType.InnerText = "sqlserver";
+                 XmlNode securityPath = xc.CreateElement(SECURITY_PATH);
+                 securityPath.InnerText = "D:/Program Files/Tencent/RTXServer/Logs/Security/";
+                 XmlNode sycExeLog = xc.CreateElement(SYC_EXE_LOG);
+                 sycExeLog.InnerText = "True";
 
 
-                 XmlNode TIME_HOURS = xc.CreateElement(TIME_HOUR);
-                 TIME_HOURS.InnerText = "0";
-                 XmlNode TIME_MINUTES = xc.CreateElement(TIME_MINUTE);
-                 TIME_MINUTES.InnerText = "0";
+                 XmlNode timeHour = xc.CreateElement(TIME_HOUR);
+                 timeHour.InnerText = "0";
+                 XmlNode timeMinute = xc.CreateElement(TIME_MINUTE);
+                 timeMinute.InnerText = "0";
 
-                 XmlNode TIME_MINS = xc.CreateElement(TIME_MIN);
-                 TIME_MINS.InnerText = "0";
+                 XmlNode timeMin = xc.CreateElement(TIME_MIN);
+                 timeMin.InnerText = "0";
 
-                 XmlNode START_WITH_SYSTEMS = xc.CreateElement(START_WITH_SYSTEM);
-                 START_WITH_SYSTEMS.InnerText = "0";
+                 XmlNode startWithSystem = xc.CreateElement(START_WITH_SYSTEM);
+                 startWithSystem.InnerText = "0";
 
-                 XmlNode COUNT_LINES = xc.CreateElement(COUNT_LINE);
-                 COUNT_LINES.InnerText = "0";
+                 XmlNode countLine = xc.CreateElement(COUNT_LINE);
+                 countLine.InnerText = "0";
 
-                 XmlNode KEY_MINS = xc.CreateElement(KEY_MIN);
-                 KEY_MINS.InnerText = "0";
+                 XmlNode keyMin = xc.CreateElement(KEY_MIN);
+                 keyMin.InnerText = "0";
 
 
                 xc.AppendChild(conf);
                 conf.AppendChild(ip);
                 conf.AppendChild(port);
-                conf.AppendChild(syc_exe_log);
-                conf.AppendChild(DB_URL);
-                conf.AppendChild(db_type);
-                conf.AppendChild(security_path);
-                conf.AppendChild(TIME_HOURS);
-                conf.AppendChild(TIME_MINUTES);
-                conf.AppendChild(TIME_MINS);
-                conf.AppendChild(START_WITH_SYSTEMS);
-                conf.AppendChild(COUNT_LINES);
-                conf.AppendChild(KEY_MINS);
+                conf.AppendChild(sycExeLog);
+                conf.AppendChild(dbUrl);
+                conf.AppendChild(dbType);
+                conf.AppendChild(securityPath);
+                conf.AppendChild(timeHour);
+                conf.AppendChild(timeMinute);
+                conf.AppendChild(timeMin);
+                conf.AppendChild(startWithSystem);
+                conf.AppendChild(countLine);
+                conf.AppendChild(keyMin);
                 xc.Save(configFileName);
             }
         }

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net.NetworkInformation;
-using Microsoft.Win32;
 
 
 namespace ValreMex
