@@ -148,9 +148,9 @@ namespace Eltemex.Data
 			
 			XmlElement item = XmlDoc.CreateElement(tag);
 			XmlNodeList list = XmlEle.ChildNodes;
-			for(int i=list.Count,j=0; j<i; j++)
+			for(int i=0; i<list.Count; i++)
 			{
-				item.SetAttribute(list[j].Name, list[j].InnerText);
+				item.SetAttribute(list[i].Name, list[i].InnerText);
 			}
 			return new DataItem(XmlDoc, item);
 		}

@@ -152,7 +152,7 @@ namespace Eltemex.Data
 		/// Return a DataParam instance similar to this DataList.All the XmlElement created or calculated
 		/// in this DataList would not be cloned as well.
 		/// </summary>
-		/// <returns>A DataParam instance that this Data3List imiatate.</returns>
+		/// <returns>A DataParam instance that this DataList imiatate.</returns>
 		public DataParam Clone(bool includeChild)
 		{
 			XmlElement xmlElement=(XmlElement)base.CloneNode(includeChild);

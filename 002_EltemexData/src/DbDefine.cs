@@ -65,7 +65,6 @@ namespace Eltemex.Data
 		/// <returns></returns>
 		private static string GetTableCreateSql(DataList newTable)
 		{
-			string tableType = newTable.GetAttr("Type");
 			string tableName = newTable.GetName();
 
 			string sql = "CREATE TABLE " + tableName + " (";
@@ -73,7 +72,7 @@ namespace Eltemex.Data
 			for(int i=0; i<colCount; i++)
 			{
 				DataItem col = newTable.GetItem(i);
-				sql += GeColumnDefine(col);
+				sql += GetColumnDefine(col);
 			}
 			sql = sql.Substring(0, sql.Length-1) + ")";
 			return sql;
@@ -84,7 +83,7 @@ namespace Eltemex.Data
 		/// </summary>
 		/// <param name="item"></param>
 		/// <returns></returns>
-		private static string GeColumnDefine(DataItem item)
+		private static string GetColumnDefine(DataItem item)
 		{
 			string fieldKey = item.GetAttr("FieldKey");
 			string dataType = item.GetAttr("DataType").ToLower();
@@ -224,26 +223,24 @@ namespace Eltemex.Data
 		private static string[] GetTableModifySql(DataList newTable, DataList oldTable, bool onlyAddModify)
 		{
 			DataList colFields = oldTable.Clone(true);
-			DataList delCols = new DataList();
+			DataList addCols = new DataList();
 			DataList modCols = new DataList();
 
-			int g, h;
-			for(g=newTable.GetItemCount(), h=0; h<g; h++)
+			for(int i=0; i<newTable.GetItemCount(); i++)
 			{				
-				DataItem newCol = newTable.GetItem(h);
+				DataItem newCol = newTable.GetItem(i);
 
 				string newField = newCol.GetAttr("FieldKey");
 				DataItem oldCol = colFields.GetItem("FieldKey", newField);
 				if(oldCol == null)
 				{	//新增的字段
-					delCols.AddItem(newCol);
+					addCols.AddItem(newCol);
 				}
 				else
 				{
-					int k, r;
-					for(k=newCol.GetAttrCount(), r=0; r<k; r++)
+					for(int j=0; j<newCol.GetAttrCount(); j++)
 					{
-						if(newCol.GetAttr(r) != oldCol.GetAttr(r))
+						if(newCol.GetAttr(j) != oldCol.GetAttr(j))
 						{	//属性有改变的字段
 							colFields.Remove(oldCol);
 							modCols.AddItem(newCol);
@@ -255,28 +252,28 @@ namespace Eltemex.Data
 				}
 			}
 
-			string[] mSqls = new string[colFields.GetItemCount() + delCols.GetItemCount() + modCols.GetItemCount()];
-			int flags=0;
+			string[] mSqls = new string[colFields.GetItemCount() + addCols.GetItemCount() + modCols.GetItemCount()];
+			int sqlIndex=0;
 			string tableName = newTable.GetName();
 			if(!onlyAddModify)
 			{
 				for(int m=0; m<colFields.GetItemCount(); m++)
 				{
 					DataItem delCol = colFields.GetItem(m);
-					mSqls[flags++] = "ALTER TABLE " + tableName + " DROP COLUMN " + delCol.GetAttr("FieldKey");
+					mSqls[sqlIndex++] = "ALTER TABLE " + tableName + " DROP COLUMN " + delCol.GetAttr("FieldKey");
 				}
 			}
 
-			for(int m=0; m<delCols.GetItemCount(); m++)
+			for(int m=0; m<addCols.GetItemCount(); m++)
 			{
-				DataItem delCol = delCols.GetItem(m);
-				mSqls[flags++] = "ALTER TABLE " + tableName + " ADD " + GeColumnDefine(delCol).TrimEnd(',');
+				DataItem addCol = addCols.GetItem(m);
+				mSqls[sqlIndex++] = "ALTER TABLE " + tableName + " ADD " + GetColumnDefine(addCol).TrimEnd(',');
 			}
 
 			for(int m=0; m<modCols.GetItemCount(); m++)
 			{
 				DataItem modCol = modCols.GetItem(m);
-				mSqls[flags++] = "ALTER TABLE " + tableName + " ALTER COLUMN " + GeColumnDefine(modCol).Split(',')[0];
+				mSqls[sqlIndex++] = "ALTER TABLE " + tableName + " ALTER COLUMN " + GetColumnDefine(modCol).Split(',')[0];
 			}
 
 			return mSqls;

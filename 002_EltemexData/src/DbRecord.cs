@@ -182,7 +182,7 @@ namespace Eltemex.Data
 				if(value == null || value == "")
 					dataRow[columnName] = System.DBNull.Value;
 				else
-					dataRow[columnName] = (string) value;
+					dataRow[columnName] = value;
 			}
 		}
 		/// <summary>
@@ -201,7 +201,7 @@ namespace Eltemex.Data
 				if(value == null || value == "")
 					dataRow[index] = System.DBNull.Value;
 				else
-					dataRow[index] = (string)value;						
+					dataRow[index] = value;						
 			}
 		}
 

@@ -69,34 +69,34 @@ namespace Eltemex.Data
 		/// </summary>
 		private void ParseSqlText()
 		{
-			int flag = 0;//移动位置
+			int pos = 0;//移动位置
 			int start = -1;//开括号位置
 			int end = -1;//闭括号位置
 
 			while(true)
 			{
-				bool flag2 = true;
+				bool seekingOpen = true;
 				//依次取{}之间的参数标识名放入到参数列表中
-				for(flag = end+1 ;flag < sqlText.Length;flag++)
+				for(pos = end+1 ;pos < sqlText.Length;pos++)
 				{
-					if(sqlText[flag] == '{')
+					if(sqlText[pos] == '{')
 					{
-						if(flag2)
+						if(seekingOpen)
 						{
-							start = flag;
-							flag2 = false;
+							start = pos;
+							seekingOpen = false;
 						}
 					}
 
-					if(sqlText[flag] == '}' && !flag2)
+					if(sqlText[pos] == '}' && !seekingOpen)
 					{
-						end = flag ;
-						flag2 = true;
+						end = pos ;
+						seekingOpen = true;
 						break;
 					}
 				}
 				//找到最后也没有找起始"{"位置,则解析完毕
-				if(flag == sqlText.Length)
+				if(pos == sqlText.Length)
 				{
 					break;
 				}

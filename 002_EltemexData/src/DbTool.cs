@@ -277,8 +277,8 @@ namespace Eltemex.Data
 				
 			string[] ids=GetDataListIds(list,fkColumnName);
 			string sqlString="SELECT "+fkColumnName+","+fkTitleColumnName+" FROM "+fkTableName+" WHERE Id IN('"+string.Join("','",EscapeValues(ids))+"')";
-			DataList dataList2=this.SelectList(sqlString);
-			list=CombineDataList(list,dataList2,fkColumnName);
+			DataList fkList=this.SelectList(sqlString);
+			list=CombineDataList(list,fkList,fkColumnName);
 			return list;
 		}
 
@@ -332,7 +332,6 @@ namespace Eltemex.Data
 		{
 			if(dt==null)return null;
 
-			MemoryStream memoryStream=new MemoryStream();
 			StringBuilder stringBuilder=new StringBuilder();
 			StringWriter stringWriter=new StringWriter(stringBuilder);
 			XmlTextWriter xmlTextWriter=new XmlTextWriter(stringWriter);
@@ -353,7 +352,6 @@ namespace Eltemex.Data
 
 			xmlTextWriter.Flush();
 			DataList dataList=new DataList("<List>"+stringBuilder.ToString()+"</List>");
-			memoryStream.Close();
 			xmlTextWriter.Close();
 			return dataList;
 		}
@@ -369,7 +367,6 @@ namespace Eltemex.Data
 			if(drArray.Length==0)return new DataList();
 
 			DataTable dt=drArray[0].Table;
-			MemoryStream memoryStream=new MemoryStream();
 			StringBuilder stringBuilder=new StringBuilder();
 			StringWriter stringWriter=new StringWriter(stringBuilder);
 			XmlTextWriter xmlTextWriter=new XmlTextWriter(stringWriter);
@@ -389,7 +386,6 @@ namespace Eltemex.Data
 			}
 			xmlTextWriter.Flush();
 			DataList dataList=new DataList("<List>"+stringBuilder.ToString()+"</List>");
-			memoryStream.Close();
 			xmlTextWriter.Close();
 			return dataList;
 		}
@@ -406,7 +402,6 @@ namespace Eltemex.Data
 			if(subEnumColumnName==null)subEnumColumnName="SubEnum";
 			if(extvalueColumnName==null)extvalueColumnName="ExtValue";
 
-			MemoryStream memoryStream=new MemoryStream();
 			StringBuilder stringBuilder=new StringBuilder();
 			StringWriter stringWriter=new StringWriter(stringBuilder);
 			XmlTextWriter xmlTextWriter=new XmlTextWriter(stringWriter);
@@ -448,7 +443,6 @@ namespace Eltemex.Data
 
 			xmlTextWriter.Flush();
 			DataEnum dataEnum=new DataEnum("<Enum>"+stringBuilder.ToString()+"</Enum>");
-			memoryStream.Close();
 			xmlTextWriter.Close();
 			return dataEnum;
 		}
@@ -516,8 +510,8 @@ namespace Eltemex.Data
 			
 			XmlNode cloneXmlNode=df.XmlEle.CloneNode(false);
 			DataForm cloneDf=new DataForm(cloneXmlNode.OuterXml);
-			string[] arrryFields=fields.Split(',');
-			for(int i=0;i<arrryFields.Length;i++)cloneDf.AddItem(arrryFields[i],df.GetValue(arrryFields[i]));
+			string[] arrayFields=fields.Split(',');
+			for(int i=0;i<arrayFields.Length;i++)cloneDf.AddItem(arrayFields[i],df.GetValue(arrayFields[i]));
 			return cloneDf;
 		}
 
@@ -536,11 +530,11 @@ namespace Eltemex.Data
 
 			XmlNode cloneXmlNode=dl.XmlEle.CloneNode(false);
 			DataList cloneDl=new DataList(cloneXmlNode.OuterXml);
-			string[] arrryFields=fields.Split(',');
+			string[] arrayFields=fields.Split(',');
 			for(int i=0,len=dl.GetItemCount();i<len;i++)
 			{
 				DataItem item=cloneDl.NewItem();
-				for(int j=0;j<arrryFields.Length;j++)item.SetAttr(arrryFields[j],dl.GetItem(i).GetAttr(arrryFields[j]));
+				for(int j=0;j<arrayFields.Length;j++)item.SetAttr(arrayFields[j],dl.GetItem(i).GetAttr(arrayFields[j]));
 			}
 			return cloneDl;
 		}
@@ -623,15 +617,15 @@ namespace Eltemex.Data
 		public static string GetCountSql(string sqlString)
 		{
 			string countSqlString=null;
-			int _from=sqlString.ToUpper().IndexOf(" FROM ");
-			int _order=sqlString.ToUpper().LastIndexOf(" ORDER BY ");
-			if(_order<0)
+			int fromPos=sqlString.ToUpper().IndexOf(" FROM ");
+			int orderPos=sqlString.ToUpper().LastIndexOf(" ORDER BY ");
+			if(orderPos<0)
 			{
-				countSqlString="SELECT COUNT(*) AS Count "+sqlString.Substring(_from);
+				countSqlString="SELECT COUNT(*) AS Count "+sqlString.Substring(fromPos);
 			}
 			else
 			{
-				countSqlString="SELECT COUNT(*) AS Count "+sqlString.Substring(_from,_order-_from);
+				countSqlString="SELECT COUNT(*) AS Count "+sqlString.Substring(fromPos,orderPos-fromPos);
 			}
 			return countSqlString;
 		}
@@ -685,15 +679,15 @@ namespace Eltemex.Data
 		/// <summary>
 		/// Generator a where string.
 		/// </summary>
-		/// <param name="hasPerfix">Perfix code string(WHERE).True to add it,false remove.</param>
+		/// <param name="hasPrefix">Prefix code string(WHERE).True to add it,false remove.</param>
 		/// <param name="nameAndValues">Name and values arrary</param>
 		/// <returns></returns>
-		public static string GetWhereString(bool hasPerfix,string[] nameAndValues)
+		public static string GetWhereString(bool hasPrefix,string[] nameAndValues)
 		{			
 			if(nameAndValues==null)return "";
 
 			string tmp="";
-			if(hasPerfix)tmp="WHERE ";
+			if(hasPrefix)tmp="WHERE ";
 
 			string whereString="";
 			for(int i=0;i<nameAndValues.Length;i+=2)
@@ -707,7 +701,7 @@ namespace Eltemex.Data
 		/// <summary>
 		/// Generator a where string.
 		/// </summary>
-		/// <param name="hasPerfix">Perfix code string(ORDER BY).True to add it,false remove.</param>
+		/// <param name="hasPrefix">Prefix code string(ORDER BY).True to add it,false remove.</param>
 		/// <param name="pks">StringParm static keys and values</param>
 		/// <returns></returns>
 		public static string GetOrderByString(StringParam pks)
@@ -718,13 +712,13 @@ namespace Eltemex.Data
 		/// <summary>
 		/// Generator a where string.
 		/// </summary>
-		/// <param name="hasPerfix">Perfix code string(ORDER BY).True to add it,false remove.</param>
+		/// <param name="hasPrefix">Prefix code string(ORDER BY).True to add it,false remove.</param>
 		/// <param name="pks">StringParm static keys and values</param>
 		/// <returns></returns>
-		public static string GetOrderByString(StringParam pks,bool hasPerfix)
+		public static string GetOrderByString(StringParam pks,bool hasPrefix)
 		{			
 			string tmp="";
-			if(hasPerfix)tmp="ORDER BY ";
+			if(hasPrefix)tmp="ORDER BY ";
 
 			string orderString="";
 			for(int i=0;i<pks.Count;i++)
@@ -827,7 +821,7 @@ namespace Eltemex.Data
 		/// <returns></returns>
 		public static DataStore GetResultDs(int result,string errorMsg)
 		{
-			return GetResultDs((int)result,errorMsg,null,null);
+			return GetResultDs(result,errorMsg,null,null);
 		}
 
 		/// <summary>

@@ -16,7 +16,7 @@ namespace Eltemex.Data
 			if(dbAry.Length <=0)	return ;
 			for(int i=0;i < dbAry.Length ;i ++)
 			{
-				dbSet.Add(((IDbAccess)dbAry[i]).GetDbAccess());
+				dbSet.Add(dbAry[i].GetDbAccess());
 			}
 		}
 
@@ -24,7 +24,7 @@ namespace Eltemex.Data
 		{
 			for(int i=0;i<dbSet.Count;i++)
 			{
-				if(((DbAccess)dbSet[i]).Equals(db.GetDbAccess()))
+				if(dbSet[i].Equals(db.GetDbAccess()))
 					return ;
 			}
 			dbSet.Add(db.GetDbAccess());
