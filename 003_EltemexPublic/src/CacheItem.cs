@@ -230,7 +230,7 @@ namespace Eltemex.Public
 			if (isExpires) 
 			{
 				ClearChild();
-				return true; ;
+				return true;
 			}
 			if (!Childs.ContainsKey(childCondition))
 				return true;
@@ -243,7 +243,7 @@ namespace Eltemex.Public
 			if (isExpires) 
 			{
 				ClearChild();
-				return true; ;
+				return true;
 			}
 			if (!Childs.ContainsKey(childCondition))
 				return true;
@@ -459,5 +459,41 @@ namespace Eltemex.Public
 			// NoExpire.
 			return Name + "|" + Type.ToString() + "|" + setting + "|" + state;
 		}
+	}
+
+	/// <summary>
+	/// 缓存的数据项元素，包含有数据属性
+	/// </summary>
+	public class CacheItemChild
+	{
+		public int ReadCount
+		{
+			get { return _readCount; }
+		}
+
+		public DateTime LastTime
+		{
+			get { return _lastTime; }
+		}
+
+		public Object Value
+		{
+			get
+			{
+				_readCount++;
+
+				return this._value;
+			}
+			set
+			{
+				this._value = value;
+				this._lastTime = DateTime.Now;
+				this._readCount = 0;
+			}
+		}
+
+		private int _readCount;
+		private DateTime _lastTime;
+		private Object _value;
 	}
 }

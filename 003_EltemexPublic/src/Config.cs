@@ -75,7 +75,7 @@ namespace Eltemex.Public
             }
             catch (Exception ex)
             {
-                ErrorLog.SysWrite("Eltemex.Public.Configure.Configure", ex.Message.ToString(), "");
+                ErrorLog.SysWrite("Eltemex.Public.Configure.Configure", ex.Message, "");
             }
 
         }

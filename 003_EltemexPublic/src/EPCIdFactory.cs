@@ -124,12 +124,12 @@ namespace Eltemex.Public
         static public string Query(string idKey)
         {
             String idValue = "";
-            SqlConnection cntCmd = new SqlConnection();
+            SqlConnection sqlCnt = new SqlConnection();
             try
             {
-                cntCmd.ConnectionString = Eltemex.Public.Config.Get(appName, paramName);
-                cntCmd.Open();
-                SqlCommand Cmd = new SqlCommand(" Select SequNo From SysGlobalId Where IdKey=@IdKey", cntCmd);
+                sqlCnt.ConnectionString = Eltemex.Public.Config.Get(appName, paramName);
+                sqlCnt.Open();
+                SqlCommand Cmd = new SqlCommand(" Select SequNo From SysGlobalId Where IdKey=@IdKey", sqlCnt);
                 Cmd.Parameters.AddWithValue("@IdKey", idKey ?? "");
                 object val = Cmd.ExecuteScalar();
                 if (val != null && val.ToString() != "")
@@ -144,21 +144,21 @@ namespace Eltemex.Public
             }
             finally
             {
-                cntCmd.Close();
+                sqlCnt.Close();
             }
         }
 
         static public bool UpdateSequNo( string idKey,string curSequNo,string updateSequNo)
         {
-            SqlConnection cntCmd = new SqlConnection();
+            SqlConnection sqlCnt = new SqlConnection();
             try
             {
                 if (curSequNo == Query(idKey))
                 {
-                    cntCmd.ConnectionString = Eltemex.Public.Config.Get(appName, paramName);
-                    cntCmd.Open();
+                    sqlCnt.ConnectionString = Eltemex.Public.Config.Get(appName, paramName);
+                    sqlCnt.Open();
                     //只在序列仍为curSequNo时更新，期间被别人改过则不更新
-                    SqlCommand Cmd = new SqlCommand(" Update SysGlobalId Set  SequNo=@SequNo  Where IdKey=@IdKey AND SequNo=@CurSequNo",cntCmd);
+                    SqlCommand Cmd = new SqlCommand(" Update SysGlobalId Set  SequNo=@SequNo  Where IdKey=@IdKey AND SequNo=@CurSequNo",sqlCnt);
                     Cmd.Parameters.AddWithValue("@SequNo", updateSequNo ?? "");
                     Cmd.Parameters.AddWithValue("@CurSequNo", curSequNo ?? "");
                     Cmd.Parameters.AddWithValue("@IdKey", idKey ?? "");
@@ -179,7 +179,7 @@ namespace Eltemex.Public
             }
             finally
             {
-                cntCmd.Close();
+                sqlCnt.Close();
             }
         }
 
@@ -198,11 +198,11 @@ namespace Eltemex.Public
 			string nodeString =key;
 			string system = nodeString.Split('.')[0];
             
-			SqlConnection sqlCmd =new SqlConnection();
+			SqlConnection sqlCnt =new SqlConnection();
 			try
 			{
-				sqlCmd.ConnectionString=cntString;
-				sqlCmd.Open();
+				sqlCnt.ConnectionString=cntString;
+				sqlCnt.Open();
 
                 String strSQL = null, strSQL1 = null ; 
 
@@ -212,7 +212,7 @@ namespace Eltemex.Public
                     strSQL1 = "SELECT Count(*) AS Num FROM SysGlobalId WHERE Prefix like @Prefix + '%'";
                 }
                 
-                SqlCommand cmd = new SqlCommand(strSQL,sqlCmd);   
+                SqlCommand cmd = new SqlCommand(strSQL,sqlCnt);   
                 cmd.Parameters.AddWithValue("@Prefix", prefix);
              
                 int inum = -1;
@@ -221,7 +221,7 @@ namespace Eltemex.Public
                 inum = (int)cmd.ExecuteScalar();
                 if(prefix.Length < 4)
                 {
-                    SqlCommand cmd1= new SqlCommand(strSQL1, sqlCmd);
+                    SqlCommand cmd1= new SqlCommand(strSQL1, sqlCnt);
                     cmd1.Parameters.AddWithValue("@Prefix", prefix);
                     numPrefix = (int)cmd1.ExecuteScalar();
                 }
@@ -233,7 +233,7 @@ namespace Eltemex.Public
 				//插入记录
 				strSQL = "INSERT INTO SysGlobalId(Id,System,IdKey,Type,Prefix,SequNo,Description)"
 					+" VALUES(@Id,@System,@IdKey,@Type,@Prefix,@SequNo,@Description)";
-				SqlCommand Cmd = new SqlCommand(strSQL,sqlCmd);
+				SqlCommand Cmd = new SqlCommand(strSQL,sqlCnt);
 				Cmd.Parameters.AddWithValue("@Id", id ?? "");
 				Cmd.Parameters.AddWithValue("@System", system ?? "");
 				Cmd.Parameters.AddWithValue("@IdKey", key ?? "");
@@ -243,7 +243,7 @@ namespace Eltemex.Public
 				Cmd.Parameters.AddWithValue("@Description", description ?? "");
 				Cmd.ExecuteNonQuery();
 				Cmd.Dispose();
-				sqlCmd.Close();
+				sqlCnt.Close();
 
 				return 1;
 			}
@@ -253,7 +253,7 @@ namespace Eltemex.Public
 			}
 			finally
 			{
-				sqlCmd.Close();
+				sqlCnt.Close();
 			}
 		}
 
@@ -268,16 +268,16 @@ namespace Eltemex.Public
 		public int Update(string key,  string sequNo,  string description)
 		{
 			key = Func.FullKey(key);
-			SqlConnection sqlCmd =new SqlConnection();
+			SqlConnection sqlCnt =new SqlConnection();
 			try
 			{
 				string strSQL ="UPDATE SysGlobalId SET " 
 					+" SequNo=@SequNo,Description=@Description"
 					+"  WHERE IdKey=@IdKey";
 
-				sqlCmd.ConnectionString=cntString;
-				sqlCmd.Open();
-				SqlCommand Cmd = new SqlCommand(strSQL,sqlCmd);
+				sqlCnt.ConnectionString=cntString;
+				sqlCnt.Open();
+				SqlCommand Cmd = new SqlCommand(strSQL,sqlCnt);
 				Cmd.Parameters.AddWithValue("@SequNo", sequNo ?? "");
 				Cmd.Parameters.AddWithValue("@Description", description ?? "");
 				Cmd.Parameters.AddWithValue("@IdKey", key ?? "");
@@ -291,7 +291,7 @@ namespace Eltemex.Public
 			}
 			finally
 			{
-				sqlCmd.Close();
+				sqlCnt.Close();
 			}
 			
 		}
@@ -305,13 +305,13 @@ namespace Eltemex.Public
         public int Delete(string key)
 		{
 			key = Func.FullKey(key);
-			SqlConnection sqlCmd =new SqlConnection();
+			SqlConnection sqlCnt =new SqlConnection();
 			try
 			{
 				string strSQL = "DELETE FROM SysGlobalId WHERE IdKey=@IdKey";
-				sqlCmd.ConnectionString=cntString;
-				sqlCmd.Open();
-				SqlCommand Cmd = new SqlCommand(strSQL,sqlCmd);
+				sqlCnt.ConnectionString=cntString;
+				sqlCnt.Open();
+				SqlCommand Cmd = new SqlCommand(strSQL,sqlCnt);
 				Cmd.Parameters.AddWithValue("@IdKey", key ?? "");
 				int rows= Cmd.ExecuteNonQuery();
 				return rows;
@@ -322,7 +322,7 @@ namespace Eltemex.Public
 			}
 			finally
 			{
-				sqlCmd.Close();
+				sqlCnt.Close();
 			}
 		}
 		
@@ -333,23 +333,23 @@ namespace Eltemex.Public
 		/// <returns>返回36进制数</returns>
 		public string AutoGen()
 		{
-			SqlConnection sqlCmd = new SqlConnection();
+			SqlConnection sqlCnt = new SqlConnection();
 			SqlTransaction trans = null;
 
 			try
 			{
-				sqlCmd.ConnectionString=cntString;
-				sqlCmd.Open();
-				trans = sqlCmd.BeginTransaction();
+				sqlCnt.ConnectionString=cntString;
+				sqlCnt.Open();
+				trans = sqlCnt.BeginTransaction();
 				//锁住该行直到提交，并发的调用读不到同一个序列
 				string strSQL="SELECT ParamValue FROM Parameter WITH (UPDLOCK) WHERE ParamKey = 'System.AutoIdSequNo'";
-				SqlCommand Cmd = new SqlCommand(strSQL,sqlCmd,trans);
+				SqlCommand Cmd = new SqlCommand(strSQL,sqlCnt,trans);
 				string sequNo = (string)Cmd.ExecuteScalar();
 				
 				string nextSequNo = EPCIdFactory.AddSequNo(sequNo,36);
 
 				strSQL = "UPDATE Parameter SET ParamValue=@ParamValue WHERE ParamKey = 'System.AutoIdSequNo'";
-				Cmd = new SqlCommand(strSQL,sqlCmd);
+				Cmd = new SqlCommand(strSQL,sqlCnt);
 				Cmd.Parameters.AddWithValue("@ParamValue", nextSequNo);
 				Cmd.Transaction = trans;
 				int rowsEffected = Cmd.ExecuteNonQuery();
@@ -367,7 +367,7 @@ namespace Eltemex.Public
 				string id = EPCIdFactory.Get("EPCIdFactory");
 				strSQL = "INSERT INTO SysGlobalId(Id,System,IdKey,Type,Prefix,SequNo,Description)"
 					+" VALUES(@Id,'Auto',@IdKey,'HEX',@Prefix,'0000','Auto Generate')";
-				Cmd = new SqlCommand(strSQL,sqlCmd);
+				Cmd = new SqlCommand(strSQL,sqlCnt);
 				Cmd.Parameters.AddWithValue("@Id", id ?? "");
 				Cmd.Parameters.AddWithValue("@IdKey", key);
 				Cmd.Parameters.AddWithValue("@Prefix", sequNo);
@@ -392,7 +392,7 @@ namespace Eltemex.Public
 			}
 			finally
 			{
-				sqlCmd.Close();
+				sqlCnt.Close();
 			}
 			
 		}
@@ -422,7 +422,7 @@ namespace Eltemex.Public
 		}		
 
 		//-- 小于36的数字才有效
-		public static string AddSequNo(string sequNo, int incress)
+		public static string AddSequNo(string sequNo, int radix)
 		{
 			int i;
 			int add = 1;
@@ -435,7 +435,7 @@ namespace Eltemex.Public
 			//从右端开始记录,如果大于指定进制,则左边加1
 			for ( i = sequNo.Length-1 ;  i >= 0 ; i--)
 			{
-				if(seqArr[i] + add >=incress )
+				if(seqArr[i] + add >=radix )
 				{
 					if (i == 0) throw new OverflowException("序列已到最大值: " + sequNo);
 					seqArr[i] = 0;
@@ -460,18 +460,18 @@ namespace Eltemex.Public
 		//-- 返回ID值并更新:key-IdKey
 		private string GetIDValue(string key)
 		{
-			SqlConnection sqlCmd = new SqlConnection(cntString);
+			SqlConnection sqlCnt = new SqlConnection(cntString);
 			SqlTransaction trans = null;
 			SqlDataReader dr = null;
 
 			try
 			{
-				sqlCmd.Open();
+				sqlCnt.Open();
 				//锁住该行直到提交，并发的调用读不到同一个序列
 				string strSQL="SELECT * FROM SysGlobalId WITH (UPDLOCK) WHERE IdKey=@IdKey";
-				trans = sqlCmd.BeginTransaction();
+				trans = sqlCnt.BeginTransaction();
 
-				SqlCommand Cmd = new SqlCommand(strSQL,sqlCmd,trans);
+				SqlCommand Cmd = new SqlCommand(strSQL,sqlCnt,trans);
 				Cmd.Parameters.AddWithValue("@IdKey", key ?? "");
 				dr = Cmd.ExecuteReader();
 				dr.Read();
@@ -523,26 +523,26 @@ namespace Eltemex.Public
 			}
 			finally
 			{
-				sqlCmd.Close();
+				sqlCnt.Close();
 			}
 		}
 
 		private string[] GetMultiIDValue(string key, int num)
 		{
-			SqlConnection sqlCmd = new SqlConnection(cntString);
+			SqlConnection sqlCnt = new SqlConnection(cntString);
 			SqlTransaction trans = null;
 			SqlDataReader dr = null;
 			string[] outArr;
 
 			try
 			{
-				sqlCmd.Open();
+				sqlCnt.Open();
 				outArr = new string[num];
 
 				string strSQL="SELECT * FROM SysGlobalId WITH (UPDLOCK) WHERE IdKey=@IdKey";
-				trans = sqlCmd.BeginTransaction();
+				trans = sqlCnt.BeginTransaction();
 
-				SqlCommand Cmd = new SqlCommand(strSQL,sqlCmd,trans);
+				SqlCommand Cmd = new SqlCommand(strSQL,sqlCnt,trans);
 				Cmd.Parameters.AddWithValue("@IdKey", key ?? "");
 				dr = Cmd.ExecuteReader();
 				dr.Read();
@@ -594,7 +594,7 @@ namespace Eltemex.Public
 			}
 			finally
 			{
-				sqlCmd.Close();
+				sqlCnt.Close();
 			}
 		}
        

@@ -45,7 +45,7 @@ namespace Eltemex.Public
 			logSW.BaseStream.Seek(0,SeekOrigin.End);
 			logSW.Write("\n错误源：" + errSrc);
 			logSW.Write("\n发生时间：" + DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString());
-			logSW.Write("\n错误信息：" + error.Message.ToString());
+			logSW.Write("\n错误信息：" + error.Message);
 			logSW.Write("\n用户信息：" + userInfo);
 			logSW.Write("\n堆栈跟踪：" + error.StackTrace);
 			logSW.Write("\n----------------------------------------------------------------------------------------------\n");
@@ -72,7 +72,7 @@ namespace Eltemex.Public
 			string strSQL=" INSERT INTO ErrorLog ";
 			strSQL=strSQL+ " (ID, ErrSource, ErrTime, ErrMsg, UserMsg, StackTrace) ";
 			strSQL=strSQL+ " VALUES ('1', @ErrSource, @ErrTime, @ErrMsg, @UserMsg, @StackTrace)";
-			ExecuteSQL(strSQL, errSrc, DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString(), error.Message.ToString(), userInfo, error.StackTrace);
+			ExecuteSQL(strSQL, errSrc, DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString(), error.Message, userInfo, error.StackTrace);
 		}
 
 		private static void ExecuteSQL(string sql,string errSrc,string errTime,string errMsg,string userMsg,string stackTrace)

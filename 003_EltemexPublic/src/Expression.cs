@@ -214,12 +214,12 @@ namespace Eltemex.Public
                                 (xmlItem.GetAttribute("Param").Trim() != "null")) ||
                                 xmlItem.GetAttribute("AllowEmpty") == "TRUE")
                             {
-                                string strRow = (string)xmlItem.GetAttribute("Exp");
-                                string xx = strRow.Substring(strRow.IndexOf("{") + 1, 1);
+                                string strRow = xmlItem.GetAttribute("Exp");
+                                string typeCode = strRow.Substring(strRow.IndexOf("{") + 1, 1);
                                 string sign = "";
                                 string signE = "";
 
-                                switch (xx)
+                                switch (typeCode)
                                 {
                                     case "S":
                                     case "D":
@@ -282,41 +282,5 @@ namespace Eltemex.Public
         {
             get { return this.xmlExp.OuterXml; }
         }
-    }
-
-    /// <summary>
-    /// 缓存的数据项元素，包含有数据属性
-    /// </summary>
-    public class CacheItemChild
-    {
-        public int ReadCount
-        {
-            get { return _readCount; }
-        }
-
-        public DateTime LastTime
-        {
-            get { return _lastTime; }
-        }
-
-        public Object Value
-        {
-            get
-            {
-                _readCount++;
-
-                return this._value;
-            }
-            set
-            {
-                this._value = value;
-                this._lastTime = DateTime.Now;
-                this._readCount = 0;
-            }
-        }
-
-        private int _readCount;
-        private DateTime _lastTime;
-        private Object _value;
     }
 }

@@ -398,7 +398,7 @@ namespace Eltemex.Public
 		/// 输入：当前序列
 		/// 返回：增加后的序列
 		/// </summary>
-		public static string AddSequNo(string sequNo,int incress)
+		public static string AddSequNo(string sequNo,int radix)
 		{
 			//赋初值
 			int[] curInt=new int[sequNo.Length];//当前序列号
@@ -419,7 +419,7 @@ namespace Eltemex.Public
 				// place left; the first digit that can absorb it ends the loop. Example in base
 				// 36: "00AZ" becomes "00B0"; "ZZ", the last value of its width, throws instead of
 				// wrapping to "00" and issuing the old values again.
-				if (curInt[i]+step>=incress)
+				if (curInt[i]+step>=radix)
 				{
 					if (i==0) throw new OverflowException("序列已到最大值: "+sequNo);
 					curInt[i]=0;
