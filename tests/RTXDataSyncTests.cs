@@ -29,7 +29,7 @@ namespace Backend.Tests
         static void Sync(SyncForm form)
         {
             form.Show();
-            Ui.Call(form, "button1_Click");
+            Ui.Call(form, "btnSync_Click");
             Ui.WaitFor(() => Ui.Get<RichTextBox>(form, "richTextBox1").Text.Contains("当前同步已经完成"));
         }
 
@@ -159,19 +159,19 @@ namespace Backend.Tests
                 ThirdAuth form = new ThirdAuth();
                 form.Show();
                 ComboBox type = Ui.Get<ComboBox>(form, "comboBoxAuthType");
-                TextBox address = Ui.Get<TextBox>(form, "textTrdAuthAdress");
+                TextBox address = Ui.Get<TextBox>(form, "textThirdAuthAddress");
                 Assert.Equal("WEBSERVICE认证", type.Text);
                 Assert.Equal(ConfigXml.loadConfig("THIRD_AUTH_WEBSERVICE"), address.Text);
                 Assert.Equal("UserLogin", Ui.Get<TextBox>(form, "txtmethod").Text);
-                Assert.False(Ui.Get<CheckBox>(form, "cboStartApp").Checked);
+                Assert.False(Ui.Get<CheckBox>(form, "checkBoxStartApp").Checked);
                 Assert.Equal("5", Ui.Get<TextBox>(form, "txtThreads").Text);
                 Assert.Equal("abc", Ui.Get<TextBox>(form, "textDefaultPwd").Text);
 
                 type.SelectedItem = "HTTP认证";
                 Assert.Equal(ConfigXml.loadConfig("THIRD_AUTH_ADDRESS_HTTP"), address.Text);
                 address.Text = "http://127.0.0.1/login";
-                Ui.Get<ComboBox>(form, "comboBox1").Text = "POST";
-                Ui.Call(form, "button3_Click");
+                Ui.Get<ComboBox>(form, "comboBoxHttpMethod").Text = "POST";
+                Ui.Call(form, "btnSave_Click");
                 Assert.Equal("http://127.0.0.1/login", ConfigXml.loadConfig("THIRD_AUTH_ADDRESS_HTTP"));
                 Assert.Equal("POST", ConfigXml.loadConfig("HTTPMETHOD"));
                 Assert.Equal("HTTP认证", ConfigXml.loadConfig("AUTH_TYPE"));
@@ -179,16 +179,16 @@ namespace Backend.Tests
 
                 type.SelectedItem = "WEBSERVICE认证";
                 Ui.Get<TextBox>(form, "txtmethod").Text = "Login";
-                Ui.Call(form, "button3_Click");
+                Ui.Call(form, "btnSave_Click");
                 Assert.Equal("Login", ConfigXml.loadConfig("WEBSERVICE_METHOD"));
 
                 type.SelectedItem = "SQL认证";
                 Assert.Equal("select password from user where user_accounts = @username", address.Text);
                 address.Text = "";
-                Ui.Call(form, "button3_Click");
+                Ui.Call(form, "btnSave_Click");
                 Assert.Equal("WEBSERVICE认证", ConfigXml.loadConfig("AUTH_TYPE"));
                 address.Text = "select pwd from users where name = @username";
-                Ui.Call(form, "button2_Click");
+                Ui.Call(form, "btnNext_Click");
                 Assert.Equal("select pwd from users where name = @username", ConfigXml.loadConfig("THIRD_AUTH_SQL"));
                 Assert.Equal(new[] { "保存成功!是否关闭窗口?", "保存成功!是否关闭窗口?", "第三方认证地址不能为空！" }, Ui.Messages.ToArray());
                 Assert.NotNull(Ui.Open<DatabaseConfigForm>());
@@ -196,7 +196,7 @@ namespace Backend.Tests
                 ThirdAuth again = new ThirdAuth();
                 again.Show();
                 Assert.Equal("SQL认证", Ui.Get<ComboBox>(again, "comboBoxAuthType").Text);
-                Assert.Equal("select pwd from users where name = @username", Ui.Get<TextBox>(again, "textTrdAuthAdress").Text);
+                Assert.Equal("select pwd from users where name = @username", Ui.Get<TextBox>(again, "textThirdAuthAddress").Text);
             });
         }
 
@@ -210,9 +210,9 @@ namespace Backend.Tests
                 form.Show();
                 TextBox conn = Ui.Get<TextBox>(form, "txtDbconn");
                 Assert.Equal(Source.Connection, conn.Text);
-                Ui.Call(form, "button1_Click");
+                Ui.Call(form, "btnTest_Click");
                 conn.Text = Source.Connection.Replace("Password=rtx", "Password=wrong");
-                Ui.Call(form, "button1_Click");
+                Ui.Call(form, "btnTest_Click");
                 conn.Text = "";
                 Ui.Call(form, "btnSave_Click");
                 Assert.Equal(Source.Connection, ConfigXml.loadConfig(ConfigXml.DB_URL_CONN_MYSQL));
@@ -225,11 +225,11 @@ namespace Backend.Tests
                 Assert.StartsWith("连接出错；错误信息：", Ui.Messages[1]);
                 Assert.Equal(new[] { "数据库连接不能为空！", "保存成功!是否关闭窗口?" }, Ui.Messages.GetRange(2, 2));
                 conn.Text = Source.Connection.Replace("Password=rtx", "Password=wrong");
-                Ui.Call(form, "btnbutton_Click");
+                Ui.Call(form, "btnNext_Click");
                 Assert.Equal("MySql数据库连接失败！", Ui.Messages[4]);
                 Assert.Null(Ui.Open<DataConfigForm>());
                 conn.Text = Source.Connection;
-                Ui.Call(form, "btnbutton_Click");
+                Ui.Call(form, "btnNext_Click");
                 Assert.NotNull(Ui.Open<DataConfigForm>());
             });
         }
@@ -253,7 +253,7 @@ namespace Backend.Tests
                 TimeConfigForm time = new TimeConfigForm();
                 time.Show();
                 Assert.Equal("00", Ui.Get<TextBox>(time, "txtHour").Text);
-                Assert.Equal("0", Ui.Get<TextBox>(time, "txtInerviewTime").Text);
+                Assert.Equal("0", Ui.Get<TextBox>(time, "txtIntervalTime").Text);
                 Ui.Get<TextBox>(time, "txtHour").Text = "23";
                 Ui.Get<TextBox>(time, "txtTimeBucket").Text = "60";
                 Ui.Call(time, "btnSave_Click");

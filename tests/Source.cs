@@ -25,7 +25,7 @@ namespace Backend.Tests
             ConfigXml.initConfig();
             ForbiddenUserClass.initUserConfig();
             ConfigXml.save(ConfigXml.DB_URL_CONN_MYSQL, Connection);
-            ConfigXml.save(ConfigXml.RTX_INERVIEW_TIME, "0");
+            ConfigXml.save(ConfigXml.RTX_INTERVAL_TIME, "0");
             Sql("DROP TABLE IF EXISTS department, user, user_priv, HrmSubCompany, LOGIN_SECURITY_LOG, IM_LOG_" + DateTime.Now.Year,
                 "CREATE TABLE department (dept_id int, dept_parent int, dept_name varchar(50), subcompanyid1 int)",
                 "CREATE TABLE user_priv (user_priv int, priv_name varchar(50))",

@@ -63,7 +63,7 @@ namespace RTXDataSyncService
 
         public static string DB_TYPE = "DB_TYPE";
 
-        public static string RTX_INERVIEW_TIME = "RTX_INERVIEW_TIME";
+        public static string RTX_INTERVAL_TIME = "RTX_INERVIEW_TIME";
 
         public static string SYNC_ADDRESS = "SYNC_ADDRESS";
 
@@ -203,7 +203,7 @@ namespace RTXDataSyncService
                 node21.InnerText = "mysql";
 
 
-                XmlNode node22 = xmlDoc.CreateElement(RTX_INERVIEW_TIME);
+                XmlNode node22 = xmlDoc.CreateElement(RTX_INTERVAL_TIME);
                 node22.InnerText = "30";
 
 

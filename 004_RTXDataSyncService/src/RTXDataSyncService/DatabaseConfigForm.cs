@@ -20,9 +20,9 @@ namespace RTXDataSyncService
         private RadioButton rdoMySql;
         private RadioButton rdoSqlserver;
         private Label label3;
-        private Button button1;
+        private Button btnTest;
         private Button btnSave;
-        private Button btnbutton;
+        private Button btnNext;
 
         static string title = "数据同步";
         public DatabaseConfigForm()
@@ -54,7 +54,7 @@ namespace RTXDataSyncService
             }
         }
 
-        private void btnbutton_Click(object sender, EventArgs e)
+        private void btnNext_Click(object sender, EventArgs e)
         {
             if (validation())
             {
@@ -68,16 +68,16 @@ namespace RTXDataSyncService
                     db = new DBMySqlControl();
                 }
                 // checkLink throws on a failed link; that counts as a failed link here.
-                bool flag;
+                bool linked;
                 try
                 {
-                    flag = db.checkLink(txtDbconn.Text);
+                    linked = db.checkLink(txtDbconn.Text);
                 }
                 catch (Exception)
                 {
-                    flag = false;
+                    linked = false;
                 }
-                if (!flag)
+                if (!linked)
                 {
                     if (rdoSqlserver.Checked)
                     {
@@ -128,7 +128,7 @@ namespace RTXDataSyncService
             return true;
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnTest_Click(object sender, EventArgs e)
         {
             // Tests the typed text without saving it. Only a successful link or a thrown exception
             // shows a message.
@@ -143,8 +143,8 @@ namespace RTXDataSyncService
                 {
                     db = new DBMySqlControl();
                 }
-                bool flag = db.checkLink(txtDbconn.Text);
-                if (flag)
+                bool linked = db.checkLink(txtDbconn.Text);
+                if (linked)
                 {
                     if (rdoSqlserver.Checked)
                     {
@@ -214,9 +214,9 @@ namespace RTXDataSyncService
             this.rdoMySql = new System.Windows.Forms.RadioButton();
             this.rdoSqlserver = new System.Windows.Forms.RadioButton();
             this.label3 = new System.Windows.Forms.Label();
-            this.button1 = new System.Windows.Forms.Button();
+            this.btnTest = new System.Windows.Forms.Button();
             this.btnSave = new System.Windows.Forms.Button();
-            this.btnbutton = new System.Windows.Forms.Button();
+            this.btnNext = new System.Windows.Forms.Button();
             this.groupBox1.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -284,15 +284,15 @@ namespace RTXDataSyncService
             this.label3.TabIndex = 10;
             this.label3.Text = "数据库类型：";
             // 
-            // button1
+            // btnTest
             // 
-            this.button1.Location = new System.Drawing.Point(339, 165);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(72, 23);
-            this.button1.TabIndex = 15;
-            this.button1.Text = "测试";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.btnTest.Location = new System.Drawing.Point(339, 165);
+            this.btnTest.Name = "btnTest";
+            this.btnTest.Size = new System.Drawing.Size(72, 23);
+            this.btnTest.TabIndex = 15;
+            this.btnTest.Text = "测试";
+            this.btnTest.UseVisualStyleBackColor = true;
+            this.btnTest.Click += new System.EventHandler(this.btnTest_Click);
             // 
             // btnSave
             // 
@@ -304,24 +304,24 @@ namespace RTXDataSyncService
             this.btnSave.UseVisualStyleBackColor = true;
             this.btnSave.Click += new System.EventHandler(this.btnSave_Click);
             // 
-            // btnbutton
+            // btnNext
             // 
-            this.btnbutton.Location = new System.Drawing.Point(177, 165);
-            this.btnbutton.Name = "btnbutton";
-            this.btnbutton.Size = new System.Drawing.Size(75, 23);
-            this.btnbutton.TabIndex = 17;
-            this.btnbutton.Text = "下一步";
-            this.btnbutton.UseVisualStyleBackColor = true;
-            this.btnbutton.Click += new System.EventHandler(this.btnbutton_Click);
+            this.btnNext.Location = new System.Drawing.Point(177, 165);
+            this.btnNext.Name = "btnNext";
+            this.btnNext.Size = new System.Drawing.Size(75, 23);
+            this.btnNext.TabIndex = 17;
+            this.btnNext.Text = "下一步";
+            this.btnNext.UseVisualStyleBackColor = true;
+            this.btnNext.Click += new System.EventHandler(this.btnNext_Click);
             // 
             // DatabaseConfigForm
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(423, 195);
-            this.Controls.Add(this.btnbutton);
+            this.Controls.Add(this.btnNext);
             this.Controls.Add(this.btnSave);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.btnTest);
             this.Controls.Add(this.groupBox1);
             this.MaximizeBox = false;
             this.Name = "DatabaseConfigForm";

@@ -23,26 +23,26 @@ namespace RTXDataSyncService {
     /// 使用代码编辑器修改此方法的内容。
     /// </summary>
     private void InitializeComponent() {
-        this.button1 = new System.Windows.Forms.Button();
+        this.btnSync = new System.Windows.Forms.Button();
         this.backgroundWorker1 = new System.ComponentModel.BackgroundWorker();
         this.progressBar1 = new System.Windows.Forms.ProgressBar();
         this.richTextBox1 = new System.Windows.Forms.RichTextBox();
-        this.button2 = new System.Windows.Forms.Button();
+        this.btnClose = new System.Windows.Forms.Button();
         this.groupBox1 = new System.Windows.Forms.GroupBox();
         this.label2 = new System.Windows.Forms.Label();
         this.label1 = new System.Windows.Forms.Label();
         this.groupBox1.SuspendLayout();
         this.SuspendLayout();
         // 
-        // button1
+        // btnSync
         // 
-        this.button1.Location = new System.Drawing.Point(60, 86);
-        this.button1.Name = "button1";
-        this.button1.Size = new System.Drawing.Size(75, 23);
-        this.button1.TabIndex = 0;
-        this.button1.Text = "同  步";
-        this.button1.UseVisualStyleBackColor = true;
-        this.button1.Click += new System.EventHandler(this.button1_Click);
+        this.btnSync.Location = new System.Drawing.Point(60, 86);
+        this.btnSync.Name = "btnSync";
+        this.btnSync.Size = new System.Drawing.Size(75, 23);
+        this.btnSync.TabIndex = 0;
+        this.btnSync.Text = "同  步";
+        this.btnSync.UseVisualStyleBackColor = true;
+        this.btnSync.Click += new System.EventHandler(this.btnSync_Click);
         // 
         // backgroundWorker1
         // 
@@ -68,15 +68,15 @@ namespace RTXDataSyncService {
         this.richTextBox1.TabIndex = 2;
         this.richTextBox1.Text = "";
         // 
-        // button2
+        // btnClose
         // 
-        this.button2.Location = new System.Drawing.Point(180, 86);
-        this.button2.Name = "button2";
-        this.button2.Size = new System.Drawing.Size(75, 23);
-        this.button2.TabIndex = 3;
-        this.button2.Text = "关闭";
-        this.button2.UseVisualStyleBackColor = true;
-        this.button2.Click += new System.EventHandler(this.button2_Click);
+        this.btnClose.Location = new System.Drawing.Point(180, 86);
+        this.btnClose.Name = "btnClose";
+        this.btnClose.Size = new System.Drawing.Size(75, 23);
+        this.btnClose.TabIndex = 3;
+        this.btnClose.Text = "关闭";
+        this.btnClose.UseVisualStyleBackColor = true;
+        this.btnClose.Click += new System.EventHandler(this.btnClose_Click);
         // 
         // groupBox1
         // 
@@ -113,10 +113,10 @@ namespace RTXDataSyncService {
         this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
         this.ClientSize = new System.Drawing.Size(314, 291);
         this.Controls.Add(this.groupBox1);
-        this.Controls.Add(this.button2);
+        this.Controls.Add(this.btnClose);
         this.Controls.Add(this.richTextBox1);
         this.Controls.Add(this.progressBar1);
-        this.Controls.Add(this.button1);
+        this.Controls.Add(this.btnSync);
         this.MaximizeBox = false;
         this.Name = "SyncForm";
         this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
@@ -134,11 +134,11 @@ namespace RTXDataSyncService {
     private RTXSAPILib.RTXSAPIUserAuthObj UserAuthObj;
     private RTXSAPILib.RTXSAPIDeptManager DeptManagerObj;
     private RTXSAPILib.RTXSAPIUserManager UserManagerObj;
-    private System.Windows.Forms.Button button1;
+    private System.Windows.Forms.Button btnSync;
     private System.ComponentModel.BackgroundWorker backgroundWorker1;
     private System.Windows.Forms.ProgressBar progressBar1;
     private System.Windows.Forms.RichTextBox richTextBox1;
-    private System.Windows.Forms.Button button2;
+    private System.Windows.Forms.Button btnClose;
     private System.Windows.Forms.GroupBox groupBox1;
     private System.Windows.Forms.Label label1;
     private System.Windows.Forms.Label label2;

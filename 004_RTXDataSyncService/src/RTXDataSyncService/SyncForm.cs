@@ -11,7 +11,7 @@ namespace RTXDataSyncService{
     public partial class SyncForm : Form{
       private static string msg = "数据同步";
 
-      private String inerviewTime = "";
+      private String intervalTime = "";
       private String textDbPath = "";
       private String isUseThirdAuth = "";
       private String isUseLocalAuth = "";
@@ -36,8 +36,8 @@ namespace RTXDataSyncService{
           DeptManagerObj = RootObj.DeptManager;
           UserManagerObj = RootObj.UserManager;
           RTXLogInfo.startLog();
-          inerviewTime = ConfigXml.loadConfig("RTX_INERVIEW_TIME");
-          // Collapsed height hides the progress bar and log; button1_Click enlarges the form to
+          intervalTime = ConfigXml.loadConfig(ConfigXml.RTX_INTERVAL_TIME);
+          // Collapsed height hides the progress bar and log; btnSync_Click enlarges the form to
           // show them.
           this.Height = 150;
           //认证方式 isUseLocalAuth-本地认证 isUseThirdAuth-域认证
@@ -65,14 +65,14 @@ namespace RTXDataSyncService{
           mobile = ConfigXml.loadConfig("OFFICETEL");
       }
 
-      private void button1_Click(object sender, EventArgs e) {
+      private void btnSync_Click(object sender, EventArgs e) {
         String sTitle = msg;
         //创建MessageBox
 
         if (MessageBox.Show("您确定要同步数据？", sTitle, MessageBoxButtons.OKCancel) == DialogResult.OK) {
           progressBar1.Visible = true;
-          button1.Enabled = false;
-          button2.Enabled = false;
+          btnSync.Enabled = false;
+          btnClose.Enabled = false;
           // Hiding the control box stops the window being closed mid-sync; RunWorkerCompleted
           // restores it.
           ControlBox = false; 
@@ -149,8 +149,8 @@ namespace RTXDataSyncService{
           }catch (Exception ex) {
             RTXLogInfo.log("增加数据源中有，rtx中没有的部门到rtx中错误：" + ex.Message);
           }
-          // Pauses for inerviewTime milliseconds between server calls.
-          System.Threading.Thread.Sleep(Convert.ToInt32(inerviewTime));
+          // Pauses for intervalTime milliseconds between server calls.
+          System.Threading.Thread.Sleep(Convert.ToInt32(intervalTime));
           msg = "将数据源中的（" + tDataDep.Value.ToString() + ")部门增加到rtx";
           RTXLogInfo.log(msg);
           backgroundWorker1.ReportProgress(25, msg);
@@ -167,14 +167,12 @@ namespace RTXDataSyncService{
         Dictionary<String, UserInfo> tempUserDel = new System.Collections.Generic.Dictionary<String, UserInfo>();
         foreach (KeyValuePair<String, UserInfo> tDataUser in usedatasource) {
           string tDataUserKey = tDataUser.Key;
-          UserInfo tDataValue = tDataUser.Value;
           if (!userRTX.ContainsKey(tDataUserKey)) {
             tempUserAdd.Add(tDataUserKey, tDataUser.Value);
           }
         }
         foreach (KeyValuePair<String, UserInfo> tRTXUser in userRTX) {
           string RTXUserKey = tRTXUser.Key;
-          UserInfo tDataValue = tRTXUser.Value;
           // Keys are "user@department path", so a user who moved department lands in both
           // tempUserAdd and tempUserDel. The old membership is removed before the add loop runs,
           // so a single-department user is deleted and then recreated with a fresh password.
@@ -202,7 +200,7 @@ namespace RTXDataSyncService{
           try{
             DeptManagerObj.DelUserFromDept(kname, kdept);
             String depts = DeptManagerObj.GetUserDepts(kname);
-            System.Threading.Thread.Sleep(Convert.ToInt32(inerviewTime));
+            System.Threading.Thread.Sleep(Convert.ToInt32(intervalTime));
             // Membership in this department is removed first; the account itself is deleted only
             // when the server reports no departments left for it.
             if (depts == "<Departments></Departments>"){
@@ -243,7 +241,7 @@ namespace RTXDataSyncService{
         foreach (KeyValuePair<String, UserInfo> tempitem in tempUserAdd) {
           UserInfo addUser = tempitem.Value;
           String skey = tempitem.Key.ToString();
-          System.Threading.Thread.Sleep(Convert.ToInt32(inerviewTime));
+          System.Threading.Thread.Sleep(Convert.ToInt32(intervalTime));
           try{
             // The same account can appear under several department keys, so it is created once and
             // later keys only add membership.
@@ -263,7 +261,7 @@ namespace RTXDataSyncService{
             backgroundWorker1.ReportProgress(70, msg);
 
             DeptManagerObj.AddUserToDept(addUser.bstrUserName, "", addUser.depart, false);
-            System.Threading.Thread.Sleep(Convert.ToInt32(inerviewTime));
+            System.Threading.Thread.Sleep(Convert.ToInt32(intervalTime));
             //设置用户额外信息
             setUserMessageInfo(addUser);
           }catch (Exception ex) {
@@ -278,7 +276,7 @@ namespace RTXDataSyncService{
         foreach (KeyValuePair<String, UserInfo> tempitem in usedatasource){
           UserInfo updUser = tempitem.Value;
           String skey = tempitem.Key.ToString();
-          System.Threading.Thread.Sleep(Convert.ToInt32(inerviewTime));
+          System.Threading.Thread.Sleep(Convert.ToInt32(intervalTime));
           try{
             if (pwdtype == "md5") {
               UserManagerObj.SetUserMd5Pwd(updUser.bstrUserName, updUser.bstrPwd);
@@ -339,7 +337,7 @@ namespace RTXDataSyncService{
         //获取不用修改的信息
         UserManagerObj.GetUserDetailInfo(user.bstrUserName, out lGender, out shBirthYear, out shBirthDay, out strQQ, out strHomePage, out strFax,
                                         out strAddress, out strPostalCode, out strCompanyTelephone, out strCompanyAddress, out strCompanyPostalCode, out strJobTitle, out strPosition, out lSalutation);
-        System.Threading.Thread.Sleep(Convert.ToInt32(inerviewTime));
+        System.Threading.Thread.Sleep(Convert.ToInt32(intervalTime));
 
         //地址
         if (syncAddress == "1") {
@@ -370,8 +368,8 @@ namespace RTXDataSyncService{
       return null;
     for (int i = 0; i < nodes.Count; i++){
       try{
-        XmlElement istuct = (XmlElement)nodes.Item(i);
-        String itemName = istuct.GetAttribute("Name");
+        XmlElement deptElement = (XmlElement)nodes.Item(i);
+        String itemName = deptElement.GetAttribute("Name");
         String itemPath = "";
         if (parentDept == "") { //第一层
           itemPath = itemName;
@@ -425,11 +423,11 @@ namespace RTXDataSyncService{
   }
   private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
     richTextBox1.AppendText("当前同步已经完成......\n");
-    button1.Enabled = true;
-    button2.Enabled = true;
+    btnSync.Enabled = true;
+    btnClose.Enabled = true;
     ControlBox = true;
   }
-  private void button2_Click(object sender, EventArgs e) {
+  private void btnClose_Click(object sender, EventArgs e) {
     Close();
   } 
   }

@@ -12,19 +12,19 @@ namespace RTXDataSyncService {
         private ComboBox comboBoxAuthType;
         private CheckBox checkBoxMd5;
         private CheckBox checkBoxPlain;
-        private CheckBox checkBoxTirdAuth;
-        private TextBox textTrdAuthAdress;
+        private CheckBox checkBoxThirdAuth;
+        private TextBox textThirdAuthAddress;
         private Label label6;
         private GroupBox groupBox1;
         private Label label2;
         private Label lbladd;
-        private Button button3;
-        private Button button2;
+        private Button btnSave;
+        private Button btnNext;
         private TextBox textDefaultPwd;
         private Label label3;
-        private CheckBox checkBox1;
+        private CheckBox checkBoxLocalAuth;
         private Label label1;
-        private ComboBox comboBox1;
+        private ComboBox comboBoxHttpMethod;
         private TextBox txtmethod;
         private TextBox txtThreads;
         private Label label5;
@@ -32,7 +32,7 @@ namespace RTXDataSyncService {
         private Label label4;
         private Label label7;
         private GroupBox groupBox2;
-        private CheckBox cboStartApp;
+        private CheckBox checkBoxStartApp;
         private Label label8;
         /// <summary>
         /// Caption for every message box on this form.
@@ -50,41 +50,41 @@ namespace RTXDataSyncService {
         private void ThirdAuth_Load(object sender, EventArgs e) {
             string authType = ConfigXml.loadConfig("AUTH_TYPE");
             string startApp = ConfigXml.loadConfig("START_APP");
-            cboStartApp.Checked = startApp == "1";
+            checkBoxStartApp.Checked = startApp == "1";
             txtThreads.Text = ConfigXml.loadConfig(ConfigXml.THREADS);
             textDefaultPwd.Text = ConfigXml.loadConfig("INITPWD");
             comboBoxAuthType.Text = authType;
             if (ConfigXml.loadConfig("USE_THIRD_AUTH") == "1") {
                 //是第三方认证接口
                 if (authType.Equals("HTTP认证")) {
-                    textTrdAuthAdress.Text = ConfigXml.loadConfig("THIRD_AUTH_ADDRESS_HTTP");
+                    textThirdAuthAddress.Text = ConfigXml.loadConfig("THIRD_AUTH_ADDRESS_HTTP");
                     label1.Visible = true;
                     label1.Text = "方法类型：";
-                    comboBox1.Visible = true;
-                    comboBox1.Text = ConfigXml.loadConfig("HTTPMETHOD");
+                    comboBoxHttpMethod.Visible = true;
+                    comboBoxHttpMethod.Text = ConfigXml.loadConfig("HTTPMETHOD");
                     txtParam.Text = ConfigXml.loadConfig("HTTP_INTERFACE_PARAM");
                 } else if (authType.Equals("SQL认证")) {
                     txtParam.Enabled = false;
-                    textTrdAuthAdress.Text = ConfigXml.loadConfig("THIRD_AUTH_SQL");
+                    textThirdAuthAddress.Text = ConfigXml.loadConfig("THIRD_AUTH_SQL");
                 } else {
                     label1.Visible = true;
                     label1.Text = "方法名称：";
                     txtmethod.Visible = true;
-                    textTrdAuthAdress.Text = ConfigXml.loadConfig("THIRD_AUTH_WEBSERVICE");
+                    textThirdAuthAddress.Text = ConfigXml.loadConfig("THIRD_AUTH_WEBSERVICE");
                     txtmethod.Text = ConfigXml.loadConfig("WEBSERVICE_METHOD");
                     txtParam.Text = ConfigXml.loadConfig("WEB_INTERFACE_PARAM");
                 }
-                checkBoxTirdAuth.Checked = true;
-                textTrdAuthAdress.Enabled = true;
+                checkBoxThirdAuth.Checked = true;
+                textThirdAuthAddress.Enabled = true;
                 label6.Enabled = true;
                 comboBoxAuthType.Enabled = true;
             } else if (ConfigXml.loadConfig("USE_LOCAL_AUTH") == "1") {
                 //采用本地验证，即RTX自己的验证方式
-                checkBoxTirdAuth.Checked = false;
-                textTrdAuthAdress.Enabled = false;
+                checkBoxThirdAuth.Checked = false;
+                textThirdAuthAddress.Enabled = false;
                 label6.Enabled = false;
                 comboBoxAuthType.Enabled = false;
-                checkBox1.Checked = true;
+                checkBoxLocalAuth.Checked = true;
             }
             // Any PWD_TYPE other than "plain", "otherpwdtype" included, is shown as MD5.
             if (ConfigXml.loadConfig("PWD_TYPE") == "plain") {
@@ -116,32 +116,32 @@ namespace RTXDataSyncService {
 
         private void comboBoxAuthType_SelectedIndexChanged(object sender, EventArgs e) {
             if (comboBoxAuthType.Text == "HTTP认证") {
-                textTrdAuthAdress.Text = ConfigXml.loadConfig("THIRD_AUTH_ADDRESS_HTTP");
+                textThirdAuthAddress.Text = ConfigXml.loadConfig("THIRD_AUTH_ADDRESS_HTTP");
                 txtParam.Text = ConfigXml.loadConfig("HTTP_INTERFACE_PARAM");
                 lbladd.Text = "HTTP认证地址：";
                 label1.Visible = true;
                 label1.Text = "方法类型：";
-                comboBox1.Visible = true;
-                comboBox1.Enabled = true;
+                comboBoxHttpMethod.Visible = true;
+                comboBoxHttpMethod.Enabled = true;
                 txtmethod.Visible = false;
                 txtParam.Enabled = true;
             } else if (comboBoxAuthType.Text == "SQL认证") {
                 // The parameter text is left as it was, and it is not saved for SQL.
-                textTrdAuthAdress.Text = ConfigXml.loadConfig("THIRD_AUTH_SQL");
+                textThirdAuthAddress.Text = ConfigXml.loadConfig("THIRD_AUTH_SQL");
                 lbladd.Text = "SQL认证语句：";
                 label1.Visible = false;
                 txtmethod.Visible = false;
-                comboBox1.Visible = false;
+                comboBoxHttpMethod.Visible = false;
                 txtParam.Enabled = false;
             } else {
-                textTrdAuthAdress.Text = ConfigXml.loadConfig("THIRD_AUTH_WEBSERVICE");
+                textThirdAuthAddress.Text = ConfigXml.loadConfig("THIRD_AUTH_WEBSERVICE");
                 txtParam.Text = ConfigXml.loadConfig("WEB_INTERFACE_PARAM");
                 txtmethod.Text = ConfigXml.loadConfig("WEBSERVICE_METHOD");
                 lbladd.Text = "WebService地址：";
                 label1.Visible = true;
                 label1.Text = "方法名称：";
                 txtmethod.Visible = true;
-                comboBox1.Visible = false;
+                comboBoxHttpMethod.Visible = false;
                 txtParam.Enabled = true;
             }
         }
@@ -151,18 +151,18 @@ namespace RTXDataSyncService {
         /// local box.
         /// </summary>
         private void checkBoxTirdAuth_CheckedChanged(object sender, EventArgs e) {
-            if (checkBoxTirdAuth.Checked) {
+            if (checkBoxThirdAuth.Checked) {
                 // The local box's handler acts only when checked, so clearing it here does not
                 // call back into this handler.
-                checkBox1.Checked = false;
+                checkBoxLocalAuth.Checked = false;
                 label6.Enabled = true;
-                textTrdAuthAdress.Enabled = true;
+                textThirdAuthAddress.Enabled = true;
                 comboBoxAuthType.Enabled = true;
                 lbladd.Enabled = true;
                 checkBoxMd5.Enabled = true;
                 checkBoxPlain.Enabled = true;
                 txtmethod.Enabled = true;
-                comboBox1.Enabled = true;
+                comboBoxHttpMethod.Enabled = true;
                 label1.Enabled = true;
                 txtThreads.Enabled = true;
                 // SQL mode never uses the parameter field, matching validation() and the save
@@ -176,24 +176,24 @@ namespace RTXDataSyncService {
         }
 
         /// <summary>
-        /// Saves the same keys as button3_Click, then opens the database step. Keep both save
+        /// Saves the same keys as btnSave_Click, then opens the database step. Keep both save
         /// sequences in step when adding a key.
         /// </summary>
-        private void button2_Click(object sender, EventArgs e) {
+        private void btnNext_Click(object sender, EventArgs e) {
             if (validation()) {
                 try {
                     // AUTH_TYPE is written even in local mode, so the last chosen type comes back
                     // on the next load.
                     ConfigXml.save("AUTH_TYPE", comboBoxAuthType.Text);
-                    if (checkBoxTirdAuth.Checked) {
+                    if (checkBoxThirdAuth.Checked) {
                         if (comboBoxAuthType.Text == "HTTP认证") {
-                            ConfigXml.save("THIRD_AUTH_ADDRESS_HTTP", textTrdAuthAdress.Text);
-                            ConfigXml.save("HTTPMETHOD", comboBox1.Text);
+                            ConfigXml.save("THIRD_AUTH_ADDRESS_HTTP", textThirdAuthAddress.Text);
+                            ConfigXml.save("HTTPMETHOD", comboBoxHttpMethod.Text);
                             ConfigXml.save("HTTP_INTERFACE_PARAM", txtParam.Text);
                         } else if (comboBoxAuthType.Text == "SQL认证") {
-                            ConfigXml.save("THIRD_AUTH_SQL", textTrdAuthAdress.Text);
+                            ConfigXml.save("THIRD_AUTH_SQL", textThirdAuthAddress.Text);
                         } else {
-                            ConfigXml.save("THIRD_AUTH_WEBSERVICE", textTrdAuthAdress.Text);
+                            ConfigXml.save("THIRD_AUTH_WEBSERVICE", textThirdAuthAddress.Text);
                             ConfigXml.save("WEBSERVICE_METHOD", txtmethod.Text);
                             ConfigXml.save("WEB_INTERFACE_PARAM", txtParam.Text);
                         }
@@ -217,7 +217,7 @@ namespace RTXDataSyncService {
                         // third-party mode only.
                         ConfigXml.save("PWD_TYPE", "otherpwdtype");
                     }
-                    if (cboStartApp.Checked) {
+                    if (checkBoxStartApp.Checked) {
                         ConfigXml.save("START_APP", "1");
                     } else {
                         ConfigXml.save("START_APP", "0");
@@ -236,19 +236,19 @@ namespace RTXDataSyncService {
             }
         }
 
-        private void button3_Click(object sender, EventArgs e) {
+        private void btnSave_Click(object sender, EventArgs e) {
             if (validation()) {
                 ConfigXml.save("AUTH_TYPE", comboBoxAuthType.Text);
-                if (checkBoxTirdAuth.Checked) {
+                if (checkBoxThirdAuth.Checked) {
                     //调用第三方认证接口
                     if (comboBoxAuthType.Text == "HTTP认证") {
-                        ConfigXml.save("THIRD_AUTH_ADDRESS_HTTP", textTrdAuthAdress.Text);
-                        ConfigXml.save("HTTPMETHOD", comboBox1.Text);
+                        ConfigXml.save("THIRD_AUTH_ADDRESS_HTTP", textThirdAuthAddress.Text);
+                        ConfigXml.save("HTTPMETHOD", comboBoxHttpMethod.Text);
                         ConfigXml.save("HTTP_INTERFACE_PARAM", txtParam.Text);
                     } else if (comboBoxAuthType.Text == "SQL认证") {
-                        ConfigXml.save("THIRD_AUTH_SQL", textTrdAuthAdress.Text);
+                        ConfigXml.save("THIRD_AUTH_SQL", textThirdAuthAddress.Text);
                     } else {
-                        ConfigXml.save("THIRD_AUTH_WEBSERVICE", textTrdAuthAdress.Text);
+                        ConfigXml.save("THIRD_AUTH_WEBSERVICE", textThirdAuthAddress.Text);
                         ConfigXml.save("WEBSERVICE_METHOD", txtmethod.Text);
                         ConfigXml.save("WEB_INTERFACE_PARAM", txtParam.Text);
                     }
@@ -268,7 +268,7 @@ namespace RTXDataSyncService {
                 } else {
                     ConfigXml.save("PWD_TYPE", "otherpwdtype");
                 }
-                if (cboStartApp.Checked) {
+                if (checkBoxStartApp.Checked) {
                     ConfigXml.save("START_APP", "1");
                 } else {
                     ConfigXml.save("START_APP", "0");
@@ -285,10 +285,10 @@ namespace RTXDataSyncService {
         /// </summary>
         /// <returns></returns>
         private bool validation() {
-            if (checkBoxTirdAuth.Checked) {
-                if (checkBoxTirdAuth.Checked && textTrdAuthAdress.Text == "") {
+            if (checkBoxThirdAuth.Checked) {
+                if (checkBoxThirdAuth.Checked && textThirdAuthAddress.Text == "") {
                     MessageBox.Show("第三方认证地址不能为空！", title);
-                    textTrdAuthAdress.Focus();
+                    textThirdAuthAddress.Focus();
                     return false;
                 } else if (!checkBoxPlain.Checked && !checkBoxMd5.Checked) {
                     MessageBox.Show("请选择密码类型！", title);
@@ -307,15 +307,15 @@ namespace RTXDataSyncService {
             return true;
         }
 
-        private void checkBox1_CheckedChanged(object sender, EventArgs e) {
-            if (checkBox1.Checked) {
-                checkBoxTirdAuth.Checked = false;
+        private void checkBoxLocalAuth_CheckedChanged(object sender, EventArgs e) {
+            if (checkBoxLocalAuth.Checked) {
+                checkBoxThirdAuth.Checked = false;
                 comboBoxAuthType.Enabled = false;
-                textTrdAuthAdress.Enabled = false;
+                textThirdAuthAddress.Enabled = false;
                 checkBoxMd5.Enabled = false;
                 checkBoxPlain.Enabled = false;
                 txtmethod.Enabled = false;
-                comboBox1.Enabled = false;
+                comboBoxHttpMethod.Enabled = false;
                 label1.Enabled = false;
                 txtThreads.Enabled = false;
                 txtParam.Enabled = false;
@@ -326,8 +326,8 @@ namespace RTXDataSyncService {
         /// Writes START_APP as soon as the box is toggled, without waiting for Save. Both buttons
         /// write it again.
         /// </summary>
-        private void cboStartApp_CheckedChanged(object sender, EventArgs e) {
-            if (cboStartApp.Checked) {
+        private void checkBoxStartApp_CheckedChanged(object sender, EventArgs e) {
+            if (checkBoxStartApp.Checked) {
                 ConfigXml.save("START_APP", "1");
             } else {
                 ConfigXml.save("START_APP", "0");
@@ -349,8 +349,8 @@ namespace RTXDataSyncService {
             this.comboBoxAuthType = new ComboBox();
             this.checkBoxMd5 = new CheckBox();
             this.checkBoxPlain = new CheckBox();
-            this.checkBoxTirdAuth = new CheckBox();
-            this.textTrdAuthAdress = new TextBox();
+            this.checkBoxThirdAuth = new CheckBox();
+            this.textThirdAuthAddress = new TextBox();
             this.label6 = new Label();
             this.groupBox1 = new GroupBox();
             this.label7 = new Label();
@@ -360,17 +360,17 @@ namespace RTXDataSyncService {
             this.label5 = new Label();
             this.txtmethod = new TextBox();
             this.label1 = new Label();
-            this.comboBox1 = new ComboBox();
+            this.comboBoxHttpMethod = new ComboBox();
             this.textDefaultPwd = new TextBox();
             this.label3 = new Label();
             this.label2 = new Label();
             this.lbladd = new Label();
-            this.button3 = new Button();
-            this.button2 = new Button();
-            this.checkBox1 = new CheckBox();
+            this.btnSave = new Button();
+            this.btnNext = new Button();
+            this.checkBoxLocalAuth = new CheckBox();
             this.groupBox2 = new GroupBox();
             this.label8 = new Label();
-            this.cboStartApp = new CheckBox();
+            this.checkBoxStartApp = new CheckBox();
             this.groupBox1.SuspendLayout();
             this.groupBox2.SuspendLayout();
             this.SuspendLayout();
@@ -413,24 +413,24 @@ namespace RTXDataSyncService {
             this.checkBoxPlain.UseVisualStyleBackColor = true;
             this.checkBoxPlain.CheckedChanged += new EventHandler(this.checkBoxPlain_CheckedChanged);
             // 
-            // checkBoxTirdAuth
+            // checkBoxThirdAuth
             // 
-            this.checkBoxTirdAuth.AutoSize = true;
-            this.checkBoxTirdAuth.Location = new Point(94, 17);
-            this.checkBoxTirdAuth.Name = "checkBoxTirdAuth";
-            this.checkBoxTirdAuth.Size = new Size(84, 16);
-            this.checkBoxTirdAuth.TabIndex = 2;
-            this.checkBoxTirdAuth.Text = "第三方认证";
-            this.checkBoxTirdAuth.UseVisualStyleBackColor = true;
-            this.checkBoxTirdAuth.CheckedChanged += new EventHandler(this.checkBoxTirdAuth_CheckedChanged);
+            this.checkBoxThirdAuth.AutoSize = true;
+            this.checkBoxThirdAuth.Location = new Point(94, 17);
+            this.checkBoxThirdAuth.Name = "checkBoxThirdAuth";
+            this.checkBoxThirdAuth.Size = new Size(84, 16);
+            this.checkBoxThirdAuth.TabIndex = 2;
+            this.checkBoxThirdAuth.Text = "第三方认证";
+            this.checkBoxThirdAuth.UseVisualStyleBackColor = true;
+            this.checkBoxThirdAuth.CheckedChanged += new EventHandler(this.checkBoxTirdAuth_CheckedChanged);
             // 
-            // textTrdAuthAdress
+            // textThirdAuthAddress
             // 
-            this.textTrdAuthAdress.Location = new Point(114, 58);
-            this.textTrdAuthAdress.Multiline = true;
-            this.textTrdAuthAdress.Name = "textTrdAuthAdress";
-            this.textTrdAuthAdress.Size = new Size(309, 48);
-            this.textTrdAuthAdress.TabIndex = 3;
+            this.textThirdAuthAddress.Location = new Point(114, 58);
+            this.textThirdAuthAddress.Multiline = true;
+            this.textThirdAuthAddress.Name = "textThirdAuthAddress";
+            this.textThirdAuthAddress.Size = new Size(309, 48);
+            this.textThirdAuthAddress.TabIndex = 3;
             // 
             // label6
             // 
@@ -450,7 +450,7 @@ namespace RTXDataSyncService {
             this.groupBox1.Controls.Add(this.label5);
             this.groupBox1.Controls.Add(this.txtmethod);
             this.groupBox1.Controls.Add(this.label1);
-            this.groupBox1.Controls.Add(this.comboBox1);
+            this.groupBox1.Controls.Add(this.comboBoxHttpMethod);
             this.groupBox1.Controls.Add(this.textDefaultPwd);
             this.groupBox1.Controls.Add(this.label3);
             this.groupBox1.Controls.Add(this.label2);
@@ -458,7 +458,7 @@ namespace RTXDataSyncService {
             this.groupBox1.Controls.Add(this.comboBoxAuthType);
             this.groupBox1.Controls.Add(this.checkBoxMd5);
             this.groupBox1.Controls.Add(this.checkBoxPlain);
-            this.groupBox1.Controls.Add(this.textTrdAuthAdress);
+            this.groupBox1.Controls.Add(this.textThirdAuthAddress);
             this.groupBox1.Controls.Add(this.label6);
             this.groupBox1.Location = new Point(3, 65);
             this.groupBox1.Name = "groupBox1";
@@ -529,18 +529,18 @@ namespace RTXDataSyncService {
             this.label1.Text = "方法类型：";
             this.label1.Visible = false;
             // 
-            // comboBox1
+            // comboBoxHttpMethod
             // 
-            this.comboBox1.FormattingEnabled = true;
-            this.comboBox1.Items.AddRange(new object[] {
+            this.comboBoxHttpMethod.FormattingEnabled = true;
+            this.comboBoxHttpMethod.Items.AddRange(new object[] {
             "POST",
             "GET"});
-            this.comboBox1.Location = new Point(250, 21);
-            this.comboBox1.Name = "comboBox1";
-            this.comboBox1.Size = new Size(55, 20);
-            this.comboBox1.TabIndex = 27;
-            this.comboBox1.Text = "POST";
-            this.comboBox1.Visible = false;
+            this.comboBoxHttpMethod.Location = new Point(250, 21);
+            this.comboBoxHttpMethod.Name = "comboBoxHttpMethod";
+            this.comboBoxHttpMethod.Size = new Size(55, 20);
+            this.comboBoxHttpMethod.TabIndex = 27;
+            this.comboBoxHttpMethod.Text = "POST";
+            this.comboBoxHttpMethod.Visible = false;
             // 
             // textDefaultPwd
             // 
@@ -577,44 +577,44 @@ namespace RTXDataSyncService {
             this.lbladd.TabIndex = 24;
             this.lbladd.Text = "    认证地址：";
             // 
-            // button3
+            // btnSave
             // 
-            this.button3.Location = new Point(381, 385);
-            this.button3.Name = "button3";
-            this.button3.Size = new Size(75, 23);
-            this.button3.TabIndex = 8;
-            this.button3.Text = "保存";
-            this.button3.UseVisualStyleBackColor = true;
-            this.button3.Click += new EventHandler(this.button3_Click);
+            this.btnSave.Location = new Point(381, 385);
+            this.btnSave.Name = "btnSave";
+            this.btnSave.Size = new Size(75, 23);
+            this.btnSave.TabIndex = 8;
+            this.btnSave.Text = "保存";
+            this.btnSave.UseVisualStyleBackColor = true;
+            this.btnSave.Click += new EventHandler(this.btnSave_Click);
             // 
-            // button2
+            // btnNext
             // 
-            this.button2.Location = new Point(284, 385);
-            this.button2.Name = "button2";
-            this.button2.Size = new Size(75, 23);
-            this.button2.TabIndex = 7;
-            this.button2.Text = "下一步";
-            this.button2.UseVisualStyleBackColor = true;
-            this.button2.Click += new EventHandler(this.button2_Click);
+            this.btnNext.Location = new Point(284, 385);
+            this.btnNext.Name = "btnNext";
+            this.btnNext.Size = new Size(75, 23);
+            this.btnNext.TabIndex = 7;
+            this.btnNext.Text = "下一步";
+            this.btnNext.UseVisualStyleBackColor = true;
+            this.btnNext.Click += new EventHandler(this.btnNext_Click);
             // 
-            // checkBox1
+            // checkBoxLocalAuth
             // 
-            this.checkBox1.AutoSize = true;
-            this.checkBox1.Location = new Point(229, 17);
-            this.checkBox1.Name = "checkBox1";
-            this.checkBox1.Size = new Size(72, 16);
-            this.checkBox1.TabIndex = 26;
-            this.checkBox1.Text = "本地认证";
-            this.checkBox1.UseVisualStyleBackColor = true;
-            this.checkBox1.CheckedChanged += new EventHandler(this.checkBox1_CheckedChanged);
+            this.checkBoxLocalAuth.AutoSize = true;
+            this.checkBoxLocalAuth.Location = new Point(229, 17);
+            this.checkBoxLocalAuth.Name = "checkBoxLocalAuth";
+            this.checkBoxLocalAuth.Size = new Size(72, 16);
+            this.checkBoxLocalAuth.TabIndex = 26;
+            this.checkBoxLocalAuth.Text = "本地认证";
+            this.checkBoxLocalAuth.UseVisualStyleBackColor = true;
+            this.checkBoxLocalAuth.CheckedChanged += new EventHandler(this.checkBoxLocalAuth_CheckedChanged);
             // 
             // groupBox2
             // 
             this.groupBox2.Controls.Add(this.label8);
             this.groupBox2.Controls.Add(this.groupBox1);
-            this.groupBox2.Controls.Add(this.cboStartApp);
-            this.groupBox2.Controls.Add(this.checkBox1);
-            this.groupBox2.Controls.Add(this.checkBoxTirdAuth);
+            this.groupBox2.Controls.Add(this.checkBoxStartApp);
+            this.groupBox2.Controls.Add(this.checkBoxLocalAuth);
+            this.groupBox2.Controls.Add(this.checkBoxThirdAuth);
             this.groupBox2.Location = new Point(9, 12);
             this.groupBox2.Name = "groupBox2";
             this.groupBox2.Size = new Size(447, 367);
@@ -630,18 +630,18 @@ namespace RTXDataSyncService {
             this.label8.TabIndex = 27;
             this.label8.Text = "注意:该配置影响用户同步的认证方式";
             // 
-            // cboStartApp
+            // checkBoxStartApp
             // 
-            this.cboStartApp.AutoSize = true;
-            this.cboStartApp.Checked = true;
-            this.cboStartApp.CheckState = CheckState.Checked;
-            this.cboStartApp.Location = new Point(0, 0);
-            this.cboStartApp.Name = "cboStartApp";
-            this.cboStartApp.Size = new Size(72, 16);
-            this.cboStartApp.TabIndex = 0;
-            this.cboStartApp.Text = "启动认证";
-            this.cboStartApp.UseVisualStyleBackColor = true;
-            this.cboStartApp.CheckedChanged += new EventHandler(this.cboStartApp_CheckedChanged);
+            this.checkBoxStartApp.AutoSize = true;
+            this.checkBoxStartApp.Checked = true;
+            this.checkBoxStartApp.CheckState = CheckState.Checked;
+            this.checkBoxStartApp.Location = new Point(0, 0);
+            this.checkBoxStartApp.Name = "checkBoxStartApp";
+            this.checkBoxStartApp.Size = new Size(72, 16);
+            this.checkBoxStartApp.TabIndex = 0;
+            this.checkBoxStartApp.Text = "启动认证";
+            this.checkBoxStartApp.UseVisualStyleBackColor = true;
+            this.checkBoxStartApp.CheckedChanged += new EventHandler(this.checkBoxStartApp_CheckedChanged);
             // 
             // ThirdAuth
             // 
@@ -649,8 +649,8 @@ namespace RTXDataSyncService {
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(463, 418);
             this.Controls.Add(this.groupBox2);
-            this.Controls.Add(this.button3);
-            this.Controls.Add(this.button2);
+            this.Controls.Add(this.btnSave);
+            this.Controls.Add(this.btnNext);
             this.MaximizeBox = false;
             this.Name = "ThirdAuth";
             this.StartPosition = FormStartPosition.CenterScreen;

@@ -17,7 +17,7 @@ namespace RTXDataSyncService
         private Label label3;
         private TextBox txtTimeBucket;
         private Label label4;
-        private TextBox txtInerviewTime;
+        private TextBox txtIntervalTime;
         private Button btnSave;
 
         static string title = "数据同步";
@@ -31,7 +31,7 @@ namespace RTXDataSyncService
             txtHour.Text = ConfigXml.loadConfig(ConfigXml.RTX_SERVER_TIMEH);
             txtMinute.Text = ConfigXml.loadConfig(ConfigXml.RTX_SERVER_TIMEMIN);
             txtTimeBucket.Text = ConfigXml.loadConfig(ConfigXml.RTX_SERVER_TIMEBUCKET);
-            txtInerviewTime.Text = ConfigXml.loadConfig(ConfigXml.RTX_INERVIEW_TIME);
+            txtIntervalTime.Text = ConfigXml.loadConfig(ConfigXml.RTX_INTERVAL_TIME);
         }
 
         private void btnSave_Click(object sender, EventArgs e)
@@ -39,7 +39,7 @@ namespace RTXDataSyncService
             ConfigXml.save(ConfigXml.RTX_SERVER_TIMEH, txtHour.Text);
             ConfigXml.save(ConfigXml.RTX_SERVER_TIMEMIN, txtMinute.Text);
             ConfigXml.save(ConfigXml.RTX_SERVER_TIMEBUCKET, txtTimeBucket.Text);
-            ConfigXml.save(ConfigXml.RTX_INERVIEW_TIME, txtInerviewTime.Text);
+            ConfigXml.save(ConfigXml.RTX_INTERVAL_TIME, txtIntervalTime.Text);
             if (MessageBox.Show("保存成功!是否关闭窗口?", title, MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 this.Close();
@@ -64,7 +64,7 @@ namespace RTXDataSyncService
             this.label3 = new System.Windows.Forms.Label();
             this.txtTimeBucket = new System.Windows.Forms.TextBox();
             this.label4 = new System.Windows.Forms.Label();
-            this.txtInerviewTime = new System.Windows.Forms.TextBox();
+            this.txtIntervalTime = new System.Windows.Forms.TextBox();
             this.btnSave = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
@@ -110,11 +110,11 @@ namespace RTXDataSyncService
             this.label4.AutoSize = true;
             this.label4.Text = "操作间隔（毫秒）：";
             // 
-            // txtInerviewTime
+            // txtIntervalTime
             // 
-            this.txtInerviewTime.Location = new System.Drawing.Point(140, 102);
-            this.txtInerviewTime.Name = "txtInerviewTime";
-            this.txtInerviewTime.Size = new System.Drawing.Size(100, 21);
+            this.txtIntervalTime.Location = new System.Drawing.Point(140, 102);
+            this.txtIntervalTime.Name = "txtIntervalTime";
+            this.txtIntervalTime.Size = new System.Drawing.Size(100, 21);
             // 
             // btnSave
             // 
@@ -128,7 +128,7 @@ namespace RTXDataSyncService
             // 
             this.ClientSize = new System.Drawing.Size(260, 170);
             this.Controls.AddRange(new Control[] { this.label1, this.txtHour, this.label2, this.txtMinute, this.label3, this.txtTimeBucket,
-                this.label4, this.txtInerviewTime, this.btnSave });
+                this.label4, this.txtIntervalTime, this.btnSave });
             this.MaximizeBox = false;
             this.Name = "TimeConfigForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
