@@ -310,8 +310,8 @@ namespace Backend.Tests
             RTXLogInfo.startLog();
             DBMySqlControl db = new DBMySqlControl();
             db.init();
-            db.ImMSg2Db(new IMBean { title = "周会", msgType = "0", sender = "zhang", receivers = "li", content = "下午开会", sendtime = "2026-12-14 10:00:00" });
-            db.ImMSg2Db(new IMBean { title = "通知", msgType = "4", sender = "wang", content = "放假", sendtime = "2026-12-15 10:00:00" });
+            db.ImMsg2Db(new IMBean { title = "周会", msgType = "0", sender = "zhang", receivers = "li", content = "下午开会", sendtime = "2026-12-14 10:00:00" });
+            db.ImMsg2Db(new IMBean { title = "通知", msgType = "4", sender = "wang", content = "放假", sendtime = "2026-12-15 10:00:00" });
             List<IMBean> found = db.queryImData(db.getTodayTable(), "zh", "会话消息", "开会", "2026-12-14", "2026-12-15");
             Assert.Single(found);
             Assert.Equal("li", found[0].receivers);

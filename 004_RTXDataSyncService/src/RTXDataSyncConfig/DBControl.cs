@@ -113,7 +113,7 @@ namespace RTXDataSyncConfig
         /// Writes into whatever year table todayTable names, so messages sent after midnight on 1
         /// January go to the new table only once the timer has switched it.
         /// </summary>
-        public void ImMSg2Db(IMBean bean)
+        public void ImMsg2Db(IMBean bean)
         {
             string sql = " insert into " + this.todayTable;
             sql = (sql + "(TITLE ,MESSAGE_TYPE,SENDER ,RECEIVERS ,CONTENT ,DATE_TIME) values") + "('" + escapeSql(bean.title) + "','" + escapeSql(bean.msgType) + "','" + escapeSql(bean.sender) + "','" + escapeSql(bean.receivers) + "','" + escapeSql(bean.content) + "','" + escapeSql(bean.sendtime) + "')";

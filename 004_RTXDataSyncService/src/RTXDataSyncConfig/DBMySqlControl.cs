@@ -101,7 +101,7 @@ namespace RTXDataSyncConfig
         /// 消息入库
         /// </summary>
         /// <param name="bean"></param>
-        public void ImMSg2Db(IMBean bean)
+        public void ImMsg2Db(IMBean bean)
         {
             // Close before Open so a connection left open by another method does not make Open
             // throw.
@@ -147,19 +147,19 @@ namespace RTXDataSyncConfig
             {
                 // The log file name must be set before log is called below.
                 RTXLogInfo.startLog();
-                string createHsitory = " CREATE TABLE " + todayTable + "( ";
-                createHsitory += " MESSAGE_ID int not null AUTO_INCREMENT primary   key,";
-                createHsitory += " TITLE VARCHAR(5000),";
-                createHsitory += " MESSAGE_TYPE varchar(10) ,";
-                createHsitory += " SENDER varchar(50),";
-                createHsitory += " RECEIVERS varchar(500) ,";
-                createHsitory += " CONTENT varchar(2000) ,";
+                string createHistory = " CREATE TABLE " + todayTable + "( ";
+                createHistory += " MESSAGE_ID int not null AUTO_INCREMENT primary   key,";
+                createHistory += " TITLE VARCHAR(5000),";
+                createHistory += " MESSAGE_TYPE varchar(10) ,";
+                createHistory += " SENDER varchar(50),";
+                createHistory += " RECEIVERS varchar(500) ,";
+                createHistory += " CONTENT varchar(2000) ,";
                 // DATE_TIME is text, so range filters compare strings; the stored format must sort
                 // like time, e.g. yyyy-MM-dd HH:mm:ss.
-                createHsitory += " DATE_TIME varchar(20) )";
-                MySqlCommand myCmd3 = new MySqlCommand(createHsitory, dbAccess);
-                myCmd3.ExecuteNonQuery();
-                RTXLogInfo.log("创建表" + createHsitory + "成功！");
+                createHistory += " DATE_TIME varchar(20) )";
+                MySqlCommand myCmd = new MySqlCommand(createHistory, dbAccess);
+                myCmd.ExecuteNonQuery();
+                RTXLogInfo.log("创建表" + createHistory + "成功！");
             }
             dbAccess.Close();
         }
@@ -177,15 +177,15 @@ namespace RTXDataSyncConfig
             // Limited to the connection's current database so a same-named table in another schema
             // is not counted.
             string sqlque = "select TABLE_NAME from INFORMATION_SCHEMA.TABLES where TABLE_SCHEMA=@schema and TABLE_NAME = @tableName ";
-            MySqlCommand datacom1 = new MySqlCommand(sqlque, dbAccess);
+            MySqlCommand datacom = new MySqlCommand(sqlque, dbAccess);
             // Database is empty when the connection string names none, which then matches no
             // schema.
-            datacom1.Parameters.AddWithValue("@schema", dbAccess.Database ?? "");
-            datacom1.Parameters.AddWithValue("@tableName", tableName ?? "");
+            datacom.Parameters.AddWithValue("@schema", dbAccess.Database ?? "");
+            datacom.Parameters.AddWithValue("@tableName", tableName ?? "");
             MySqlDataReader dataread = null;
             try
             {
-                dataread = datacom1.ExecuteReader();
+                dataread = datacom.ExecuteReader();
             }
             catch (Exception e)
             {
@@ -320,18 +320,18 @@ namespace RTXDataSyncConfig
             if (!checkExistSqlServerDb(tableName))
             {
                 RTXLogInfo.startLog();
-                string createHsitory = " CREATE TABLE " + tableName + " ( ";
-                createHsitory += " LOG_ID bigint  not null AUTO_INCREMENT   primary   key,";
+                string createSecurity = " CREATE TABLE " + tableName + " ( ";
+                createSecurity += " LOG_ID bigint  not null AUTO_INCREMENT   primary   key,";
                 // Only login and logout values are searched by querySLogData.
-                createHsitory += " UIN varchar(10) ,";
-                createHsitory += " USERNAME varchar(50),";
-                createHsitory += " LOGIN_IP varchar(50) ,";
-                createHsitory += " LOGIN_ACTION varchar(20) ,";
-                createHsitory += " LOGIN_RESULT varchar(20) ,";
-                createHsitory += " LOGIN_TIME varchar(20) ,";
-                createHsitory += " MODE varchar(10)  )";
-                MySqlCommand myCmd3 = new MySqlCommand(createHsitory, dbAccess);
-                myCmd3.ExecuteNonQuery();
+                createSecurity += " UIN varchar(10) ,";
+                createSecurity += " USERNAME varchar(50),";
+                createSecurity += " LOGIN_IP varchar(50) ,";
+                createSecurity += " LOGIN_ACTION varchar(20) ,";
+                createSecurity += " LOGIN_RESULT varchar(20) ,";
+                createSecurity += " LOGIN_TIME varchar(20) ,";
+                createSecurity += " MODE varchar(10)  )";
+                MySqlCommand myCmd = new MySqlCommand(createSecurity, dbAccess);
+                myCmd.ExecuteNonQuery();
                 RTXLogInfo.log("创建表" + tableName + "成功！");
             }
             dbAccess.Close();

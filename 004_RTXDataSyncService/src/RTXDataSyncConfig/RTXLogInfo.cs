@@ -17,17 +17,17 @@ namespace RTXDataSyncConfig
         public static void startLog()
         {
             String logpath = AppDomain.CurrentDomain.BaseDirectory + "/logs/";
-            string yToday = DateTime.Now.ToString("yyyy-MM-dd");
-            logFileName = logpath + "log" + yToday + ".txt";
+            string today = DateTime.Now.ToString("yyyy-MM-dd");
+            logFileName = logpath + "log" + today + ".txt";
             if (!Directory.Exists(logpath))
             {
                 Directory.CreateDirectory(logpath);
             }
-            FileInfo file2 = new FileInfo(logFileName);
-            if (!file2.Exists)
+            FileInfo logFile = new FileInfo(logFileName);
+            if (!logFile.Exists)
             {
-                FileStream writer = file2.Create();
-                writer.Close();
+                FileStream fs = logFile.Create();
+                fs.Close();
             }
         }
 
@@ -38,18 +38,18 @@ namespace RTXDataSyncConfig
             lock (m_Lock)
             {
                 // Append creates the file if it has been removed since startLog.
-                FileStream indexFile = new FileStream(logFileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
-                StreamWriter indexWriter = new StreamWriter(indexFile);
+                FileStream fs = new FileStream(logFileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                StreamWriter writer = new StreamWriter(fs);
                 string current = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
-                indexWriter.WriteLine(current + " " + logInfo);
-                indexWriter.Flush();
-                if (indexWriter != null)
+                writer.WriteLine(current + " " + logInfo);
+                writer.Flush();
+                if (writer != null)
                 {
-                    indexWriter.Close();
+                    writer.Close();
                 }
-                if (indexFile != null)
+                if (fs != null)
                 {
-                    indexFile.Close();
+                    fs.Close();
                 }
             }
         }

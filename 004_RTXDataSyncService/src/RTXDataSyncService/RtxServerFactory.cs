@@ -137,7 +137,7 @@ namespace RTXDataSyncService
                 bean.receivers = message.GetAttribute("Receivers");
                 bean.content = message.GetAttribute("Content");
                 bean.sendtime = message.GetAttribute("Time");
-                db.ImMSg2Db(bean);
+                db.ImMsg2Db(bean);
             }
             db.close();
         }

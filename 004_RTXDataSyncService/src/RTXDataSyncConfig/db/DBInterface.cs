@@ -13,7 +13,7 @@ namespace RTXDataSyncConfig.db
         void startCreateTable();
         void init();
         void initConn();
-        void ImMSg2Db(IMBean bean);
+        void ImMsg2Db(IMBean bean);
         void buildDatabase();
         bool checkExistSqlServerDb(string tableName);
         List<IMBean> queryImData(string tableName, string userName, string msgType, string keyWord, string startTime, string endTime);
