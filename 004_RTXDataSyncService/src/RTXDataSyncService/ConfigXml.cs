@@ -334,16 +334,16 @@ namespace RTXDataSyncService
                 XmlNode root = xml.DocumentElement;
 
                 // If the name occurs more than once, only the first match is updated.
-                XmlNode node1 = root.SelectSingleNode(key);
+                XmlNode node = root.SelectSingleNode(key);
 
-                if (node1 == null)
+                if (node == null)
                 {
-                    node1 = xml.CreateElement(key);
-                    root.AppendChild(node1);
+                    node = xml.CreateElement(key);
+                    root.AppendChild(node);
                 }
 
                 // InnerText replaces any child content and escapes markup characters in value.
-                node1.InnerText = value;
+                node.InnerText = value;
 
 
 
@@ -376,14 +376,14 @@ namespace RTXDataSyncService
 
                 XmlNode root = xml.DocumentElement;
 
-                XmlNode node1 = root.SelectSingleNode(key);
+                XmlNode node = root.SelectSingleNode(key);
 
-                if (node1 == null)
+                if (node == null)
                 {
                     return "";
                 }
 
-                return node1.InnerText;
+                return node.InnerText;
             }
         }
 
@@ -411,14 +411,14 @@ namespace RTXDataSyncService
 
                 // The cast assumes the match is an element. Plain names used as XPath select only
                 // elements.
-                XmlElement node1 = (XmlElement)root.SelectSingleNode(nodeName);
+                XmlElement node = (XmlElement)root.SelectSingleNode(nodeName);
 
-                if (node1 == null)
+                if (node == null)
                 {
-                    node1 = xml.CreateElement(nodeName);
-                    root.AppendChild(node1);
+                    node = xml.CreateElement(nodeName);
+                    root.AppendChild(node);
                 }
-                node1.SetAttribute(attr, value);
+                node.SetAttribute(attr, value);
                 // Closed before Save for the same reason as in save.
                 fs.Close();
                 xml.Save(configFileName);
@@ -448,14 +448,14 @@ namespace RTXDataSyncService
 
                 XmlNode root = xml.DocumentElement;
 
-                XmlElement node1 = (XmlElement)root.SelectSingleNode(nodeName);
+                XmlElement node = (XmlElement)root.SelectSingleNode(nodeName);
 
-                if (node1 == null)
+                if (node == null)
                 {
                     return "";
                 }
 
-                String str = node1.GetAttribute(attr);
+                String str = node.GetAttribute(attr);
                 return str;
             }
         }

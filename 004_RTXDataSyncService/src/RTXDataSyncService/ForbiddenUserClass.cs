@@ -29,13 +29,13 @@ namespace RTXDataSyncService
             {
                 Directory.CreateDirectory(configpath);
             }
-            FileInfo file2 = new FileInfo(configUserFileName);
-            if (!file2.Exists)
+            FileInfo configFile = new FileInfo(configUserFileName);
+            if (!configFile.Exists)
             {
                 // The empty file is created and closed first so that Save below can overwrite it
                 // with a valid document holding only the root element.
-                FileStream aFile = file2.Create();
-                aFile.Close();
+                FileStream fs = configFile.Create();
+                fs.Close();
                 XmlDocument confdoc = new XmlDocument();
                 XmlNode rootnode = confdoc.CreateElement("ForbiddenUsers");
                 confdoc.AppendChild(rootnode);

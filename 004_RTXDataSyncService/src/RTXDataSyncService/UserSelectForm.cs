@@ -43,7 +43,7 @@ namespace RTXDataSyncService
         * 用户信息查询SQL语
         */
         private string strUserSql = ConfigXml.loadConfig(ConfigXml.QUERY_DB_USER_INIT);
-        private string textDbPath = "";
+        private string connString = "";
 
         private string subCompanysql=ConfigXml.loadConfig(ConfigXml.QUERY_DB_SUBCOM_INIT);
         
@@ -61,11 +61,11 @@ namespace RTXDataSyncService
             string dbtype = ConfigXml.loadConfig(ConfigXml.DB_TYPE);
             if (dbtype.Equals("sqlserver"))
             {
-                textDbPath = ConfigXml.loadConfig(ConfigXml.DB_URL_CONN_SQLSERVER);
+                connString = ConfigXml.loadConfig(ConfigXml.DB_URL_CONN_SQLSERVER);
             }
             else
             {
-                textDbPath = ConfigXml.loadConfig(ConfigXml.DB_URL_CONN_MYSQL);
+                connString = ConfigXml.loadConfig(ConfigXml.DB_URL_CONN_MYSQL);
             }
         }
 
@@ -95,8 +95,8 @@ namespace RTXDataSyncService
                     // Company and department nodes start with "com=" or "dep=" and are skipped. A
                     // user node's bare lastname text gives -1 here. A user text with '=' after its
                     // first character is skipped too.
-                    int icount=listNode[i].Text.IndexOf("=");
-                    if (icount <= 0)
+                    int equalsPos=listNode[i].Text.IndexOf("=");
+                    if (equalsPos <= 0)
                     {
                         ForbiddenUserClass.saveConfig(listNode[i].Text);
                     }
@@ -126,7 +126,7 @@ namespace RTXDataSyncService
          */
         public string querySubCompany(TreeNode parentNode, Dictionary<String, String> departName, Dictionary<String, UserInfo> userList,string subid)
         {
-            DbAccess dbprovider = new DbAccess(textDbPath);
+            DbAccess dbprovider = new DbAccess(connString);
             DataTable dt = new DataTable();
             TreeNode node = null;
 
@@ -188,7 +188,7 @@ namespace RTXDataSyncService
          */
         public void queryDepart(TreeNode parentNode, Dictionary<String, String> departName, Dictionary<String, UserInfo> userList, string subpath, string subId)
         {
-            DbAccess dbprovider = new DbAccess(textDbPath);
+            DbAccess dbprovider = new DbAccess(connString);
             DataTable dt = new DataTable();
             dbprovider.QueryMaxRecordCount = 0;
             //如果dbaccess为空时退出
@@ -241,7 +241,7 @@ namespace RTXDataSyncService
          */
         public void queryDepartUserInfo(TreeNode parentnode,Dictionary<String, UserInfo> userList, string deptpath,string departid)
         {
-            DbAccess dbprovider = new DbAccess(textDbPath);
+            DbAccess dbprovider = new DbAccess(connString);
             DataTable dt = new DataTable();
             dbprovider.QueryMaxRecordCount = 0;
             //如果dbaccess为空时退出
