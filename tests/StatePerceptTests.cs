@@ -118,9 +118,9 @@ namespace Backend.Tests
                 StatePerceptForm form = Open();
                 string time = Licence("time");
                 Ui.FileToOpen = full;
-                Ui.Call(form, "linkLabel1_LinkClicked", new LinkLabelLinkClickedEventArgs(null));
+                Ui.Call(form, "registLink_LinkClicked", new LinkLabelLinkClickedEventArgs(null));
                 Ui.FileToOpen = trial;
-                Ui.Call(form, "linkLabel1_LinkClicked", new LinkLabelLinkClickedEventArgs(null));
+                Ui.Call(form, "registLink_LinkClicked", new LinkLabelLinkClickedEventArgs(null));
                 Assert.Equal(new[] { "注册失败！", "试用版注册失败！" }, Ui.Messages.GetRange(1, 2));
                 Assert.Equal("试用版", Ui.Get<Label>(form, "labelTip").Text);
                 Assert.Equal("试用版", Licence("Company"));

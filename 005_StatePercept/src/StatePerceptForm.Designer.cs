@@ -140,7 +140,7 @@ namespace StatePercept
             this.registLink.TabIndex = 10;
             this.registLink.TabStop = true;
             this.registLink.Text = "注册";
-            this.registLink.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
+            this.registLink.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.registLink_LinkClicked);
             // 
             // licCheck
             // 

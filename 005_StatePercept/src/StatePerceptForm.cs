@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.ServiceProcess;
 using ValreMex;
 using System.Xml;
-using Config = ValreMex;
 
 namespace StatePercept
 {
@@ -21,15 +20,15 @@ namespace StatePercept
         public StatePerceptForm()
         {
             InitializeComponent();
-            Config.ConfigXml.initConfig();
+            ConfigXml.initConfig();
             checkLic();
         }
 
         private void StatePerceptForm_Load(object sender, EventArgs e)
         {
-            this.txtRTXSIP.Text = Config.ConfigXml.loadConfig(Config.ConfigXml.RTX_SERVER_IP);
-            this.txtRTXSPort.Text = Config.ConfigXml.loadConfig(Config.ConfigXml.RTX_SERVER_PORT);
-            this.txtSigns.Text = Config.ConfigXml.loadConfig(Config.ConfigXml.RTX_SIGNS);
+            this.txtRTXSIP.Text = ConfigXml.loadConfig(ConfigXml.RTX_SERVER_IP);
+            this.txtRTXSPort.Text = ConfigXml.loadConfig(ConfigXml.RTX_SERVER_PORT);
+            this.txtSigns.Text = ConfigXml.loadConfig(ConfigXml.RTX_SIGNS);
 
             RootObj = new RTXSAPILib.RTXSAPIRootObjClass();
             RootObj.ServerIP = this.txtRTXSIP.Text;
@@ -86,7 +85,7 @@ namespace StatePercept
         private void btnSave_Click(object sender, EventArgs e)
         {
             // Only empty text is rejected here. The port is saved unparsed, and the next Load
-            // reads it with Convert.ToInt16.
+            // reads it with short.TryParse.
             if (this.txtRTXSIP.Text == String.Empty)
             {
                 MessageBox.Show("RTX服务器IP不能为空!", "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -97,9 +96,9 @@ namespace StatePercept
                 MessageBox.Show("RTX服务器端口不能为空!", "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
-            Config.ConfigXml.save(Config.ConfigXml.RTX_SERVER_IP, this.txtRTXSIP.Text);
-            Config.ConfigXml.save(Config.ConfigXml.RTX_SERVER_PORT, this.txtRTXSPort.Text);
-            Config.ConfigXml.save(Config.ConfigXml.RTX_SIGNS, this.txtSigns.Text);
+            ConfigXml.save(ConfigXml.RTX_SERVER_IP, this.txtRTXSIP.Text);
+            ConfigXml.save(ConfigXml.RTX_SERVER_PORT, this.txtRTXSPort.Text);
+            ConfigXml.save(ConfigXml.RTX_SIGNS, this.txtSigns.Text);
             MessageBox.Show("保存成功!", "提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
@@ -177,7 +176,7 @@ namespace StatePercept
                 MessageBox.Show("停止服务异常!\n请查看日志...");
             }
         }
-        private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void registLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             LogInfo.startLog();
             OpenFileDialog dialog = new OpenFileDialog();
